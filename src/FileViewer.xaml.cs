@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using LogMessages;
-using CMDB.Systems;
 using CMDB.Resources;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;

@@ -118,7 +118,7 @@ namespace CMDB
                     if (!lockFile.UnLockThisFileFromMe(DBName))
                     {
                         string message = "Cannot Unlock Database {0} is in use by {1}";
-                        MessageWindow.ShowError(MessageWindow.MWType.MT_OK, "Cannot Load Database", String.Format(message, Path.GetFileName(file), lockFile.FileContents));
+                        MessageWindow.ShowError(MessageWindow.MWType.MT_OK, "Cannot Load Database", String.Format(message, Path.GetFileName(DBName), lockFile.FileContents));
                         return;
                     }
 

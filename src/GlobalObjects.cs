@@ -5,7 +5,6 @@ using FileUtilitiesClassLibrary;
 using UserInterfaceLibrary;
 using ResourceClassLibrary;
 using MassLynxClassLibrary;
-using MassLynxSecurity;
 using CMDB.Controls;
 
 namespace CMDB

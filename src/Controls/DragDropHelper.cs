@@ -31,9 +31,9 @@ namespace CMDB.Controls
 
         private DropEventHandler dropDelegate;
 
-        private CMDB.GlobalItemChooser.CanAddDelegate CanAddDelegate;
+        private GlobalItemChooser.CanAddDelegate CanAddDelegate;
 
-        private CMDB.GlobalItemChooser.MaxSelectedItemsDelegate maxSelectedItems;
+        private GlobalItemChooser.MaxSelectedItemsDelegate maxSelectedItems;
 
         private DragDropAdorner dragDropAdorner = null;
         private ListView dragDropTargetList = null;

@@ -1,0 +1,55 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CMDB
+{
+    /// <summary>
+    /// The home page: the database commands and the start of each wizard.
+    /// </summary>
+    public partial class HomePage : Page
+    {
+        /// <summary>
+        /// Creates the page and makes it the home form whose header shows the database's name.
+        /// </summary>
+        public HomePage()
+        {
+            InitializeComponent();
+            GlobalObjects.HomeForm = this;
+            header.LibraryName = Path.GetFileNameWithoutExtension(GlobalDatabase.DBName);
+            viewerButton.Visibility = GlobalObjects.EnableDatabaseViewer ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void OpenDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            GlobalDatabase.OpenDatabase();
+        }
+
+        private void NewDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            GlobalDatabase.NewDatabase();
+        }
+
+        private void BackupDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            GlobalDatabase.BackupDatabase();
+        }
+
+        private void CreateTestDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            GlobalDatabase.CreateTestDatabase();
+        }
+
+        private void CreateASMSDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            GlobalDatabase.CreateASMSDatabase();
+        }
+
+        private void DatabaseViewerClick(object sender, RoutedEventArgs e)
+        {
+            DatabaseViewer viewer = new DatabaseViewer(GlobalDatabase.DB);
+            viewer.Owner = GlobalObjects.ParentForm;
+            viewer.Show();
+        }
+    }
+}
