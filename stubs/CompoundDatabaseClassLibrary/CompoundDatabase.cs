@@ -142,6 +142,14 @@ namespace CompoundDatabaseClassLibrary
         }
 
         /// <summary>
+        /// The name of the key column of table.
+        /// </summary>
+        internal string KeyOf(string table)
+        {
+            return data.Tables[table].PrimaryKey[0].ColumnName;
+        }
+
+        /// <summary>
         /// The row of table with the key id, or null.
         /// </summary>
         internal System.Data.DataRow Find(string table, int id)

@@ -2,6 +2,7 @@
 // class a table, each with a property a column.
 using System;
 using System.Reflection;
+using MassSpectrometerClassLibrary.MSDefinitions;
 
 namespace CompoundDatabaseClassLibrary
 {
@@ -162,7 +163,14 @@ namespace CompoundDatabaseClassLibrary
         /// <summary>
         /// The IonExportMode column.
         /// </summary>
-        public int IonExportMode { get; set; }
+        public IonExportMode IonExportMode { get; set; }
+    }
+
+    /// <summary>
+    /// An analysis that holds an ion of a compound.
+    /// </summary>
+    public class AnalysesForCompoundDataRow : AnalysesDataRow
+    {
     }
 
     /// <summary>

@@ -150,6 +150,26 @@ namespace CompoundDatabaseClassLibrary
             }
         }
 
+        /// <summary>
+        /// The groups of each compound read, by CompoundID.
+        /// </summary>
+        public Dictionary<int, List<int>> CompoundsLookup
+        {
+            get
+            {
+                Dictionary<int, List<int>> lookup = new Dictionary<int, List<int>>();
+                foreach (CompoundsInGroupDataRow row in Dic.Values)
+                {
+                    if (!lookup.ContainsKey(row.CompoundID))
+                    {
+                        lookup[row.CompoundID] = new List<int>();
+                    }
+                    lookup[row.CompoundID].Add(row.GroupID);
+                }
+                return lookup;
+            }
+        }
+
         internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
         {
             return compoundID == -1 || (int)source["CompoundID"] == compoundID;
@@ -162,6 +182,7 @@ namespace CompoundDatabaseClassLibrary
     public class AnalysesDataset : Dataset<AnalysesDataRow>
     {
         private CompoundDatabase.TransMode? mode = null;
+        private List<int> analysisIDs = null;
 
         /// <summary>
         /// Creates the dataset for every analysis.
@@ -180,8 +201,29 @@ namespace CompoundDatabaseClassLibrary
             this.mode = mode;
         }
 
+        /// <summary>
+        /// Creates the dataset for the analyses of the given keys.
+        /// </summary>
+        public AnalysesDataset(List<int> analysisIDs)
+            : base("Analyses")
+        {
+            this.analysisIDs = analysisIDs;
+        }
+
+        /// <summary>
+        /// Adds a row read elsewhere, under its AnalysisID.
+        /// </summary>
+        public void AddRow(AnalysesDataRow row, DataRow.MODE mode)
+        {
+            Dic[row.AnalysisID] = row;
+        }
+
         internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
         {
+            if (analysisIDs != null)
+            {
+                return analysisIDs.Contains((int)source[0]);
+            }
             if (mode == null)
             {
                 return true;
@@ -197,12 +239,76 @@ namespace CompoundDatabaseClassLibrary
     /// </summary>
     public class CompoundsInAnalysesDataSet : Dataset<CompoundsInAnalysesDataRow>
     {
+        private List<int> analysisIDs = null;
+
         /// <summary>
         /// Creates the dataset for every analysis.
         /// </summary>
         public CompoundsInAnalysesDataSet()
             : base("CompoundsInAnalysis")
         {
+        }
+
+        /// <summary>
+        /// Creates the dataset for one analysis.
+        /// </summary>
+        public CompoundsInAnalysesDataSet(int analysisID)
+            : this(new List<int> { analysisID })
+        {
+        }
+
+        /// <summary>
+        /// Creates the dataset for the analyses of the given keys.
+        /// </summary>
+        public CompoundsInAnalysesDataSet(List<int> analysisIDs)
+            : base("CompoundsInAnalysis")
+        {
+            this.analysisIDs = analysisIDs;
+        }
+
+        internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
+        {
+            return analysisIDs == null || analysisIDs.Contains((int)source["AnalysisID"]);
+        }
+    }
+
+    /// <summary>
+    /// The analyses that hold an ion of a compound.
+    /// </summary>
+    public class AnalysesForCompoundDataset : Dataset<AnalysesForCompoundDataRow>
+    {
+        private CompoundDatabase.TransMode mode;
+        private int compoundID = 0;
+
+        /// <summary>
+        /// Creates the dataset for the analyses that hold an ion of mode of the compound.
+        /// </summary>
+        public AnalysesForCompoundDataset(CompoundDatabase.TransMode mode)
+            : base("Analyses")
+        {
+            this.mode = mode;
+        }
+
+        /// <summary>
+        /// The compound whose analyses are read.
+        /// </summary>
+        public int CompoundID
+        {
+            get
+            {
+                return compoundID;
+            }
+            set
+            {
+                compoundID = value;
+            }
+        }
+
+        internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
+        {
+            return db.Rows("CompoundsInAnalysis").Where(c => (int)c["AnalysisID"] == (int)source[0])
+                .Select(c => db.Find("IonDetails", (int)c["IonDetailsID"]))
+                .Any(i => i != null && (int)i["CompoundID"] == compoundID && CompoundDatabase.IsIonOfMode((int)i["Type"], mode));
         }
     }
 
@@ -225,12 +331,28 @@ namespace CompoundDatabaseClassLibrary
     /// </summary>
     public class MethodBlobsDataset : Dataset<MethodBlobsDataRow>
     {
+        private int? methodID = null;
+
         /// <summary>
         /// Creates the dataset for the files of every method.
         /// </summary>
         public MethodBlobsDataset()
             : base("MethodBlob")
         {
+        }
+
+        /// <summary>
+        /// Creates the dataset for the files of one method.
+        /// </summary>
+        public MethodBlobsDataset(int methodID)
+            : base("MethodBlob")
+        {
+            this.methodID = methodID;
+        }
+
+        internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
+        {
+            return methodID == null || (int)source["MethodID"] == methodID;
         }
     }
 
@@ -445,7 +567,8 @@ namespace CompoundDatabaseClassLibrary
     /// </summary>
     public class CompoundsDataset : Dataset<CompoundsRow>
     {
-        private CompoundDatabase.TransMode mode;
+        private CompoundDatabase.TransMode? mode = null;
+        private int compoundID = -1;
 
         /// <summary>
         /// Creates the dataset for the compound ions of mode.
@@ -456,9 +579,28 @@ namespace CompoundDatabaseClassLibrary
             this.mode = mode;
         }
 
+        /// <summary>
+        /// Creates the dataset for the ions of one compound.
+        /// </summary>
+        public CompoundsDataset(int compoundID)
+            : base("IonDetails")
+        {
+            this.compoundID = compoundID;
+        }
+
+        /// <summary>
+        /// The row of the ion with the key ionDetailsID, or null.
+        /// </summary>
+        public CompoundsRow FindFromIonDetailsID(int ionDetailsID)
+        {
+            return this[ionDetailsID];
+        }
+
         internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
         {
-            return CompoundDatabase.IsIonOfMode((int)source["Type"], mode) && db.Find("Compound", (int)source["CompoundID"]) != null;
+            return (mode == null || CompoundDatabase.IsIonOfMode((int)source["Type"], mode.Value))
+                && (compoundID == -1 || (int)source["CompoundID"] == compoundID)
+                && db.Find("Compound", (int)source["CompoundID"]) != null;
         }
 
         internal override DataRow NewRow(System.Data.DataRow source, CompoundDatabase db)
@@ -533,6 +675,7 @@ namespace CompoundDatabaseClassLibrary
     public class QuantitationDetailsDataSet : Dataset<QuantitationDetailsDataRow>
     {
         private int methodID = 0;
+        private List<int> ionDetailIDs = new List<int>();
 
         /// <summary>
         /// Creates the dataset for every method.
@@ -557,9 +700,24 @@ namespace CompoundDatabaseClassLibrary
             }
         }
 
+        /// <summary>
+        /// The ions whose rows are read; when empty, the default, those of every ion.
+        /// </summary>
+        public List<int> IonDetailIDs
+        {
+            get
+            {
+                return ionDetailIDs;
+            }
+            set
+            {
+                ionDetailIDs = value;
+            }
+        }
+
         internal override bool Includes(System.Data.DataRow source, CompoundDatabase db)
         {
-            return methodID == 0 || (int)source["MethodID"] == methodID;
+            return (methodID == 0 || (int)source["MethodID"] == methodID) && (ionDetailIDs.Count == 0 || ionDetailIDs.Contains((int)source["IonDetailsID"]));
         }
     }
 

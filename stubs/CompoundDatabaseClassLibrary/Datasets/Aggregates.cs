@@ -2,6 +2,7 @@
 // compounds, compound ions, methods and analyses, and their rows.
 using System.Collections.Generic;
 using System.Linq;
+using MassSpectrometerClassLibrary.MSDefinitions;
 
 namespace CompoundDatabaseClassLibrary.Datasets
 {
@@ -394,6 +395,17 @@ namespace CompoundDatabaseClassLibrary.Datasets
             get
             {
                 return Names("Methods");
+            }
+        }
+
+        /// <summary>
+        /// How the analysis's ions are written to an instrument method.
+        /// </summary>
+        public IonExportMode AnalysisIonExportMode
+        {
+            get
+            {
+                return Analysis.IonExportMode;
             }
         }
 
