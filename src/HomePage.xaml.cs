@@ -1,6 +1,8 @@
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using CMDB.Delete;
+using CMDB.WizardFramework;
 
 namespace CMDB
 {
@@ -43,6 +45,11 @@ namespace CMDB
         private void CreateASMSDatabaseClick(object sender, RoutedEventArgs e)
         {
             GlobalDatabase.CreateASMSDatabase();
+        }
+
+        private void DeleteClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new DeleteStylePage()));
         }
 
         private void DatabaseViewerClick(object sender, RoutedEventArgs e)

@@ -6,15 +6,11 @@ using System.Windows;
 
 using CompoundDatabaseClassLibrary;
 using CompoundDatabaseClassLibrary.Actions;
-using CompoundDatabaseClassLibrary.Compression;
-using CompoundDatabaseClassLibrary.DataRows;
 
 using WizardData;
 
-using Importer;
 using CMDB.WizardFramework;
 
-using CMDB.DataRowWrappers;
 
 namespace CMDB.Delete
 {
@@ -125,9 +121,13 @@ namespace CMDB.Delete
                 compoundsToBeDeleted.Add(id);
             }
             // The quantitation details are filled only after the loop, once IonDetailIDs holds
-            // every ion of every selected compound, so one query covers the whole selection.
-            quanDetailsDS.FillFromDB(GlobalDatabase.DB);
-            DeleteQuantitationDetails(quanDetailsDS);
+            // every ion of every selected compound, so one query covers the whole selection. With
+            // no ion to delete there is nothing to query: an empty list would read every row.
+            if (quanDetailsDS.IonDetailIDs.Count > 0)
+            {
+                quanDetailsDS.FillFromDB(GlobalDatabase.DB);
+                DeleteQuantitationDetails(quanDetailsDS);
+            }
 
             //now check analyses for orphans
 

@@ -7,18 +7,11 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using WizardData;
-using CMDB.Reporting;
 using CMDB.WizardFramework;
 using CMDB.Controls;
-using CMDB.Databases;
-using CMDB.Conversion;
 using CMDB.Resources;
-using CMDB.Emprove;
-using CMDB.Imports;
 using CompoundDatabaseClassLibrary;
 using CompoundDatabaseClassLibrary.Datasets;
-using MassSpectrometerLibrary;
-using MassLynxSecurity;
 using ResourceClassLibrary;
 using UtilityClassLibrary;
 
