@@ -47,6 +47,11 @@ namespace CMDB
             GlobalDatabase.CreateASMSDatabase();
         }
 
+        private void ModifyCompoundClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new ModifyCompound.SelectOperationPage()));
+        }
+
         private void DeleteClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new DeleteStylePage()));

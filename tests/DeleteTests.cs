@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using CMDB;
 using CMDB.Delete;
 using CompoundDatabaseClassLibrary;
@@ -17,8 +16,7 @@ namespace CMDB.Tests
         [Fact]
         public void DeleteAnalysesRemovesTheAnalysisWithItsMethodAndKeepsItsCompounds()
         {
-            string file = Path.Combine(Path.GetTempPath(), "DeleteTests", Path.GetRandomFileName() + ".qdb");
-            GlobalDatabase.DB = new CompoundDatabase(file);
+            TestDatabase.Create();
             DBUpdater updater = new DBUpdater(GlobalDatabase.DB, null);
             ColumnAction column = updater.ActionsFactory.CreateColumnInsertAction();
             MethodAction method = updater.ActionsFactory.CreateMethodInsertAction();
@@ -57,22 +55,16 @@ namespace CMDB.Tests
                 Assert.Contains("Method Method A deleted", deleter.Summary);
             }
 
-            CompoundDatabase saved = new CompoundDatabase(file);
-            Assert.Empty(Filled(new AnalysesDataset(), saved).Dic);
-            Assert.Empty(Filled(new CompoundsInAnalysesDataSet(), saved).Dic);
-            Assert.Empty(Filled(new MethodBlobsDataset(), saved).Dic);
-            Assert.Empty(Filled(new QuantitationDetailsDataSet(), saved).Dic);
-            Assert.Empty(Filled(new QuanIonDetailsDataset(), saved).Dic);
-            Assert.Equal(new[] { otherMethod.Data.Reference }, Filled(new MethodsDataset(), saved).Dic.Keys);
-            Assert.Single(Filled(new ColumnDataset(), saved).Dic);
-            Assert.Single(Filled(new CompoundDataset(), saved).Dic);
-            Assert.Single(Filled(new IonDetailsDataSet(), saved).Dic);
-        }
-
-        private static T Filled<T>(T dataset, CompoundDatabase db) where T : Dataset
-        {
-            dataset.FillFromDB(db);
-            return dataset;
+            CompoundDatabase saved = TestDatabase.Saved();
+            Assert.Empty(TestDatabase.Filled(new AnalysesDataset(), saved).Dic);
+            Assert.Empty(TestDatabase.Filled(new CompoundsInAnalysesDataSet(), saved).Dic);
+            Assert.Empty(TestDatabase.Filled(new MethodBlobsDataset(), saved).Dic);
+            Assert.Empty(TestDatabase.Filled(new QuantitationDetailsDataSet(), saved).Dic);
+            Assert.Empty(TestDatabase.Filled(new QuanIonDetailsDataset(), saved).Dic);
+            Assert.Equal(new[] { otherMethod.Data.Reference }, TestDatabase.Filled(new MethodsDataset(), saved).Dic.Keys);
+            Assert.Single(TestDatabase.Filled(new ColumnDataset(), saved).Dic);
+            Assert.Single(TestDatabase.Filled(new CompoundDataset(), saved).Dic);
+            Assert.Single(TestDatabase.Filled(new IonDetailsDataSet(), saved).Dic);
         }
     }
 }

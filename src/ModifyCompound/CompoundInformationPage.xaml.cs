@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using MassLynxSecurity;
 
 using CMDB.WizardFramework;
 using CMDB.Controls;
@@ -554,6 +553,7 @@ namespace CMDB.ModifyCompound
 
         private void SetAdditionalGroupsVisibility(bool visible)
         {
+            ((WizardData.ModifyCompoundWizardData)Data).UseAdditionalGroups = visible;
             additionalGroupsLabel.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
             groupFourPlus.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
         }

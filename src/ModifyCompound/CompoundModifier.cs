@@ -1,9 +1,6 @@
-using CMDB.Create;
 using CMDB.Delete;
-using CMDB.Functions;
 using CompoundDatabaseClassLibrary;
 using CompoundDatabaseClassLibrary.Actions;
-using CompoundDatabaseClassLibrary.DataRows;
 using ResourceClassLibrary;
 using System;
 using System.Collections.Generic;

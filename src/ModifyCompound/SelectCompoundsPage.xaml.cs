@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using CMDB.WizardFramework;
-using CMDB.Export;
 using CMDB.Controls;
 using CompoundDatabaseClassLibrary;
 using CompoundDatabaseClassLibrary.Datasets;
@@ -135,7 +134,7 @@ namespace CMDB.ModifyCompound
             listManager.SetDefaultColumnVisibility("Formula", false);
 
 
-            listManager.CreateContextMenu(this);
+            listManager.CreateContextMenu<SelectCompoundsPage>(this);
 
             // ListViewResources.Type is static, so it must be set before the list's item styles
             // are resolved; whichever page set it last decides the styling for every list.

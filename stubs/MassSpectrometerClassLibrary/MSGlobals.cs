@@ -1,6 +1,7 @@
 // Stand-in for the outside library MassSpectrometerClassLibrary. The instrument is a device and is
 // not rebuilt: its type is read from the setting Instrument (an InstrumentType name) under
-// HKEY_LOCAL_MACHINE\Software\AcquisitionHost, and is IT_UNKNOWN when that is missing.
+// HKEY_LOCAL_MACHINE\Software\AcquisitionHost, and is IT_UNKNOWN when that is missing; its limits
+// are fixed ones that suit a typical instrument.
 using System;
 using UtilityClassLibrary;
 
@@ -16,11 +17,63 @@ namespace MassSpectrometerClassLibrary
     }
 
     /// <summary>
+    /// The lowest and highest value a setting of the instrument takes.
+    /// </summary>
+    public class Range<T>
+    {
+        /// <summary>
+        /// Creates the range from min to max.
+        /// </summary>
+        public Range(T min, T max)
+        {
+            Min = min;
+            Max = max;
+        }
+
+        /// <summary>
+        /// The lowest value.
+        /// </summary>
+        public T Min { get; private set; }
+
+        /// <summary>
+        /// The highest value.
+        /// </summary>
+        public T Max { get; private set; }
+    }
+
+    /// <summary>
+    /// The limits of the instrument.
+    /// </summary>
+    public class InstrumentConfig
+    {
+        /// <summary>
+        /// The masses the instrument can acquire.
+        /// </summary>
+        public Range<double> MassValue { get; } = new Range<double>(2, 4000);
+
+        /// <summary>
+        /// The cone voltages it can apply.
+        /// </summary>
+        public Range<int> ConeVoltage { get; } = new Range<int>(0, 200);
+
+        /// <summary>
+        /// The collision energies it can apply.
+        /// </summary>
+        public Range<int> CollisionEnergy { get; } = new Range<int>(0, 200);
+
+        /// <summary>
+        /// The most functions an acquisition method may hold.
+        /// </summary>
+        public int MaximumAllowedFunctions { get; } = 32;
+    }
+
+    /// <summary>
     /// The instrument the host is set up for.
     /// </summary>
     public class Instrument
     {
         private InstrumentType instrumentType;
+        private InstrumentConfig config = new InstrumentConfig();
 
         /// <summary>
         /// Creates an instrument of the given type.
@@ -38,6 +91,17 @@ namespace MassSpectrometerClassLibrary
             get
             {
                 return instrumentType;
+            }
+        }
+
+        /// <summary>
+        /// The limits of the instrument.
+        /// </summary>
+        public InstrumentConfig Config
+        {
+            get
+            {
+                return config;
             }
         }
     }
