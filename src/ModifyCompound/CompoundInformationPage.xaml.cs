@@ -621,7 +621,7 @@ namespace CMDB.ModifyCompound
             InitializeComponent();
 
             // Required to get the correct Command Binding targets up
-            foreach (Control control in MenuItemList.Items)
+            foreach (Control control in (Control[])Resources["MenuItems"])
             {
                 if (control is MenuItem)
                 {

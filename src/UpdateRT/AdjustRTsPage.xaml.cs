@@ -28,7 +28,7 @@ namespace CMDB.UpdateRT
 			// The walk goes three levels deep to match the menu nesting in the XAML. It aims every
 			// command at this page, so the page's CommandBindings handle them. Items at the third
 			// level are cast straight to MenuItem.
-			foreach (Control ctrl in MenuItemList.Items)
+			foreach (Control ctrl in (Control[])Resources["MenuItems"])
 			{
 				if (ctrl is MenuItem)
 				{

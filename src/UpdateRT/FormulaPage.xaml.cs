@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using CompoundDatabaseClassLibrary.Datasets;
-using CompoundDatabaseClassLibrary.Entities;
 using CMDB.Controls;
 using CMDB.WizardFramework;
 using WizardData;
@@ -182,7 +181,7 @@ namespace CMDB.UpdateRT
 							{
 								MessageWindow.MWResult result = MessageWindow.ShowWarning(MessageWindow.MWType.MT_OKCANCEL, 
                                                                                           "Invalid Retention Time", "One or more of the new retention times will be\nless than or equal to zero.\nDo you want to continue?");
-								if (result != MessageWindow.MWResult.MR_OK)
+								if (result != MessageWindow.MWResult.MW_OK)
 								{
                                     // Hack - A return won't work here since we want to restore the saved
                                     //  compound list 

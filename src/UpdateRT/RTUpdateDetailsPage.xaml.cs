@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using CompoundDatabaseClassLibrary.Datasets;
-using CompoundDatabaseClassLibrary.Entities;
 using CMDB.WizardFramework;
 using CMDB.Controls;
 using CMDB.Resources;
@@ -13,7 +12,7 @@ using System.Collections.ObjectModel;
 using CMDB.Properties;
 using System.ComponentModel;
 
-using MessageWindow = CMDB.Controls.MessageWindow;
+using MessageWindow = CMDB.MessageWindow;
 
 namespace CMDB.UpdateRT
 {
@@ -158,8 +157,13 @@ namespace CMDB.UpdateRT
         private void SetMenuState(bool initialiseFromDataObject, string command)
         {
 
-            // If the menu values are being restored, don't do anything
-            if (initialiseFromDataObject) return;
+            // When the menu values are being restored, only the matching chromatography option is
+            // set from the wizard data
+            if (initialiseFromDataObject)
+            {
+                updateOption.IsChecked = ((WizardData.UpdateRTWizard)Data).MatchingChromatography;
+                return;
+            }
 
             if (command == @"Threshold")
             {
@@ -167,7 +171,7 @@ namespace CMDB.UpdateRT
                 thresholdDlg.Owner = (Window)GlobalObjects.ParentForm;
                 // The dialog is modal. The threshold is left unchanged unless the user picks OK.
                 thresholdDlg.ShowDialog();
-                if (thresholdDlg.Result == MessageWindow.MWResult.MR_OK)
+                if (thresholdDlg.Result == ThresholdDialog.ThresholdDialogResult.TDR_OK)
                 {
                     ((WizardData.UpdateRTWizard)Data).RTThreshold = thresholdDlg.ThresholdVal;
                     // Recolours the rows straight away so the new threshold shows without waiting
@@ -177,7 +181,7 @@ namespace CMDB.UpdateRT
             }
             else if (command == @"UpdateOption")
             {
-                NotifyPropertyChanged("MethodUpdate");
+                ((WizardData.UpdateRTWizard)Data).MatchingChromatography = updateOption.IsChecked;
             }
 
         }
@@ -199,7 +203,7 @@ namespace CMDB.UpdateRT
             errorStateListStyle = (Style)Application.Current.Resources["ErrorCompoundListViewItemStyleBase"];
 
             // Adjust the path of the CommandTarget since this isn't an "official" menu
-            foreach (Control c in this.MenuItemList.Items)
+            foreach (Control c in (Control[])this.Resources["MenuItems"])
             {
                 if (c is MenuItem)
                 {

@@ -370,8 +370,8 @@ namespace CMDB.UpdateRT
         /// <summary>
         /// Fills blank NewRTs from the reference compounds, those already given a NewRT. A compound
         /// between two references takes the delta on the line through them. Outside the range it
-        /// uses the nearest reference's delta (DeltaT), or, for Regression, the line through the
-        /// nearest two references on that side.
+        /// uses the nearest reference's delta (UT_INTERP_POINT_LAST), or, for UT_INTERP_POINT_ALL,
+        /// the line through the nearest two references on that side.
         /// </summary>
         public static void CalculatePointInterpolation(UpdateRTWizard data)
         {
@@ -418,13 +418,13 @@ namespace CMDB.UpdateRT
                         {
                             if (nextCtx != null)
                             {
-                                if (data.Type == UpdateRTWizard.UpdateType.DeltaT)
+                                if (data.Type == UpdateRTWizard.UpdateType.UT_INTERP_POINT_LAST)
                                 {
                                     float delta = Single.Parse(nextCtx.DeltaT);
                                     oldrt += delta;
                                     ctx.NewRT = oldrt.ToString(UpdateRTWizard.CompoundRTContext.RTFormat);
                                 }
-                                else if (data.Type == UpdateRTWizard.UpdateType.Regression)
+                                else if (data.Type == UpdateRTWizard.UpdateType.UT_INTERP_POINT_ALL)
                                 {
                                     UpdateRTWizard.CompoundRTContext nextnextCtx = null;
                                     float nextT = Single.Parse(nextCtx.OldRT);
@@ -477,13 +477,13 @@ namespace CMDB.UpdateRT
                         {
                             if (prevCtx != null)
                             {
-                                if (data.Type == UpdateRTWizard.UpdateType.DeltaT)
+                                if (data.Type == UpdateRTWizard.UpdateType.UT_INTERP_POINT_LAST)
                                 {
                                     float delta = Single.Parse(prevCtx.DeltaT);
                                     oldrt += delta;
                                     ctx.NewRT = oldrt.ToString(UpdateRTWizard.CompoundRTContext.RTFormat);
                                 }
-                                else if (data.Type == UpdateRTWizard.UpdateType.Regression)
+                                else if (data.Type == UpdateRTWizard.UpdateType.UT_INTERP_POINT_ALL)
                                 {
                                     UpdateRTWizard.CompoundRTContext prevprevCtx = null;
                                     float prevT = Single.Parse(prevCtx.OldRT);

@@ -44,7 +44,7 @@ namespace CMDB.UpdateRT
 			this.AnalysisFilter.SetDataset( GlobalDatabase.AggregateAnalysis );
 
 			this.listManager = new CMDB.Controls.ListStateManager( "AnalysisList", SelectAnalysisPage.Key, this.AnalysisList );
-			listManager.CreateContextMenu( this );
+			listManager.CreateContextMenu<SelectAnalysisPage>( this );
 
 			this.AnalysisFilter.basicLabel.Content = "Analysis:";
 

@@ -136,7 +136,7 @@ namespace CMDB.UpdateRT
 		{
 			// If the instrument is LCT, the SelectDataPage is disabled.
 			// Do not enable this until the instrument notes indicate that the LCT now offers the data selection page.
-			if ( MSGlobals.CurrentInstrument.InstrumentType == MassSpectrometerType.LCMalachite )
+			if ( MSGlobals.CurrentInstrument.InstrumentType == InstrumentType.LCMalachite )
 			{
 				// The data-file route is blocked for this instrument type, which leaves "All
 				// compounds" as the only choice.
@@ -166,9 +166,6 @@ namespace CMDB.UpdateRT
 
 		private void DataClick ( object sender, RoutedEventArgs e )
 		{
-			// Read the RAW file so the instrument type is correct.
-			( this.Data as WizardData.UpdateRTWizard ).ReadRawFile();
-
 			SelectDataPage page = new SelectDataPage( this.Data );
 
 			if ( this.GoForwardDelegate != null )

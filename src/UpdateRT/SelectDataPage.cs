@@ -207,6 +207,9 @@ namespace CMDB.UpdateRT
 				return null;
 			}
 
+			// Read the RAW file so the instrument type is correct.
+			( this.data as WizardData.UpdateRTWizard ).ReadRawFile();
+
 			return new AdjustRTsPage( this.Data );
 		}
 
@@ -258,7 +261,7 @@ namespace CMDB.UpdateRT
 			// Depending on which gets changed, we want the previous
 			// valid folder path to be the non-empty one regardless
 			// of which the suer clicks first.
-			string initialPath = ( this.DataFilePath.Length > 0 ) ? this.DataFilePath : this.lastDataFilePath;
+			string initialPath = !string.IsNullOrEmpty( this.DataFilePath ) ? this.DataFilePath : this.lastDataFilePath;
 
 			string path = currentProject;
 

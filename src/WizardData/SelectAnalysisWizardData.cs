@@ -4,7 +4,7 @@ namespace WizardData
     /// The choices made in the wizard that writes instrument methods and a sample list from a
     /// stored analysis.
     /// </summary>
-    public class SelectAnalysisWizardData : WizardData
+    public class SelectAnalysisWizardData : SelectWizardData
     {
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the outside library MassSpectrometerClassLibrary. The instrument is a device and is
 // not rebuilt: its type is read from the setting Instrument (an InstrumentType name) under
-// HKEY_LOCAL_MACHINE\Software\AcquisitionHost, and is IT_UNKNOWN when that is missing; its limits
-// are fixed ones that suit a typical instrument.
+// HKEY_LOCAL_MACHINE\Software\AcquisitionHost, and is IT_UNKNOWN when that is missing, until the
+// program sets the instrument of a data file it reads; its limits are fixed ones that suit a
+// typical instrument.
 using System;
 using UtilityClassLibrary;
 
@@ -13,7 +14,8 @@ namespace MassSpectrometerClassLibrary
     public enum InstrumentType
     {
         IT_UNKNOWN,
-        IT_ACQ
+        IT_ACQ,
+        LCMalachite
     }
 
     /// <summary>
@@ -111,17 +113,27 @@ namespace MassSpectrometerClassLibrary
     /// </summary>
     public static class MSGlobals
     {
+        private static Instrument currentInstrument = null;
+
         /// <summary>
-        /// The instrument named in the host's settings.
+        /// The instrument named in the host's settings, until another is set.
         /// </summary>
         public static Instrument CurrentInstrument
         {
             get
             {
+                if (currentInstrument != null)
+                {
+                    return currentInstrument;
+                }
                 RegistryMgr registry = new RegistryMgr();
                 string name = registry.GetString(registry.GetRegKey(""), "Instrument", InstrumentType.IT_UNKNOWN.ToString());
                 InstrumentType type;
                 return new Instrument(Enum.TryParse(name, out type) ? type : InstrumentType.IT_UNKNOWN);
+            }
+            set
+            {
+                currentInstrument = value;
             }
         }
     }

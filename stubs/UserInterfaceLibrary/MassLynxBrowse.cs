@@ -1,5 +1,5 @@
 // Stand-in for the outside library UserInterfaceLibrary: the acquisition host's browse calls, shown
-// with the Windows Forms file dialogs. Each returns the chosen path, or null when cancelled.
+// with the Windows Forms file and folder dialogs. Each returns the chosen path, or null when cancelled.
 using System.IO;
 using System.Windows.Forms;
 
@@ -40,6 +40,18 @@ namespace UserInterfaceLibrary
         public static string BrowseForQuanMethod(string project, string currentMethod)
         {
             return BrowseInProject(project, currentMethod, "Quan Method");
+        }
+
+        /// <summary>
+        /// Asks for a data file, a folder, starting at initialPath or in the project folder.
+        /// </summary>
+        public static string BrowseForRawFile(string project, string initialPath)
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+            {
+                dialog.SelectedPath = string.IsNullOrEmpty(initialPath) ? project : initialPath;
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.SelectedPath : null;
+            }
         }
 
         private static string BrowseInProject(string project, string currentFile, string title)

@@ -25,6 +25,22 @@ namespace UtilityClassLibrary
         }
 
         /// <summary>
+        /// Adds an item showing content.
+        /// </summary>
+        public void AddItem(string content)
+        {
+            items.Add(new SummaryItem(content));
+        }
+
+        /// <summary>
+        /// Adds an item that shows content under header.
+        /// </summary>
+        public void AddItem(string content, string header)
+        {
+            items.Add(new SummaryItem(content) { Header = header });
+        }
+
+        /// <summary>
         /// One block of summary text, with optional coloured or styled regions.
         /// </summary>
         public class SummaryItem
