@@ -52,6 +52,11 @@ namespace CMDB
             NavigationService.Navigate(new WizardPage(new ModifyCompound.SelectOperationPage()));
         }
 
+        private void ModifyAnalysisClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new ModifyAnalysis.SelectActionPage()));
+        }
+
         private void UpdateRTClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new UpdateRT.SelectAnalysisPage(new WizardData.UpdateRTWizard())));

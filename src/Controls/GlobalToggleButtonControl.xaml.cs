@@ -33,6 +33,7 @@ namespace CMDB.Controls
             {
 
                 titleFromID = ResourceMgr.GetString(value);
+                ShowText();
             }
         }
 
@@ -48,9 +49,18 @@ namespace CMDB.Controls
             set
             {
                 messageFromID = ResourceMgr.GetString(value);
+                ShowText();
             }
         }
         #endregion Public Properties
+
+        /// <summary>
+        /// Shows the title, with the message on a line below it, in the toggle button.
+        /// </summary>
+        private void ShowText()
+        {
+            toggleButtonName.Content = string.IsNullOrEmpty(messageFromID) ? titleFromID : titleFromID + System.Environment.NewLine + messageFromID;
+        }
 
         #region Control Events
         /// <summary>

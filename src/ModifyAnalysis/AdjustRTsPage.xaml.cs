@@ -9,9 +9,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using CMDB.WizardFramework;
-using WizardData.UpdateRTWizard;
+using static WizardData.UpdateRTWizard;
 using WizardData;
-using CMDB.WizardPages;
 using CMDB.Resources;
 using System.Windows.Shapes;
 

@@ -215,7 +215,7 @@ namespace CMDB.ModifyAnalysis
             {
                 // The GC flag comes from the global options mode, not from the column or method
                 // being edited. Every new lookup entry and the column itself are tagged with it.
-                bool isGC = (GlobalObjects.OptionsMode & OptionsMode.GC) > 0;
+                bool isGC = (GlobalObjects.OptionsMode & CompoundDatabase.TransMode.TM_COLUMN) > 0;
 
                 object chemRef = data.ColumnDetails.ChemistryID;
                 object particlRef = data.ColumnDetails.ParticleID;

@@ -118,7 +118,7 @@ namespace CMDB.ModifyAnalysis
             CMDB.Resources.ListViewResources.Type = CMDB.Resources.ListViewResources.ListType.LT_METHOD;
             // The state manager stores list state under Key.
             listManager = new ListStateManager("MethodList", Key, MethodList);
-            listManager.CreateContextMenu(this);
+            listManager.CreateContextMenu<SelectMethodPage>(this);
 
             // Bind the list to the aggregate methods
             MethodList.DataContext = GlobalDatabase.AggregateMethod;

@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using MassLynxSecurity;
 using WizardData;
 using CompoundDatabaseClassLibrary;
 using CMDB.WizardFramework;
 using ResourceClassLibrary;
-using MassSpectrometerClassLibrary.Mass;
 using CMDB.Controls;
 using MassSpectrometerClassLibrary.MSDefinitions;
 

@@ -43,6 +43,14 @@ namespace UserInterfaceLibrary
         }
 
         /// <summary>
+        /// Asks for an inlet method file, starting at defaultPath or in the project folder.
+        /// </summary>
+        public static string BrowseForLCMethod(string project, string defaultPath)
+        {
+            return BrowseInProject(project, defaultPath, "Inlet Method");
+        }
+
+        /// <summary>
         /// Asks for a data file, a folder, starting at initialPath or in the project folder.
         /// </summary>
         public static string BrowseForRawFile(string project, string initialPath)
