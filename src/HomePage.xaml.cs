@@ -62,6 +62,11 @@ namespace CMDB
             NavigationService.Navigate(new WizardPage(new UpdateRT.SelectAnalysisPage(new WizardData.UpdateRTWizard())));
         }
 
+        private void ConvertConeVoltagesClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new ConvertConeVoltages.ConvertStylePage(new WizardData.ConversionStyleWizardData())));
+        }
+
         private void DeleteClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new DeleteStylePage()));

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using ImporterClassLibrary;
-using MassSpectrometerLibrary;
 
 namespace CMDB.ConvertConeVoltages
 {
@@ -35,6 +34,7 @@ namespace CMDB.ConvertConeVoltages
 				CMDB.GlobalDatabase.DB,
 				CMDB.GlobalDatabase.RefreshDatasets);
 			data = wizardData;
+			Reporter.ProgressUpdater = UpdateProgress;
 		}
 		
 		#endregion

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows;
 using ConeVoltageConversionClassLibrary;
-using MassSpectrometerLibrary;
 using System;
 
 namespace CMDB.ConvertConeVoltages

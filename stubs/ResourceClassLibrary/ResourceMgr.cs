@@ -29,5 +29,13 @@ namespace ResourceClassLibrary
         {
             return stringResourceManager.GetString(key);
         }
+
+        /// <summary>
+        /// Returns the string stored under key with each \n in it made a line break.
+        /// </summary>
+        public static string GetStringFormatted(string key)
+        {
+            return GetString(key).Replace("\\n", System.Environment.NewLine);
+        }
     }
 }
