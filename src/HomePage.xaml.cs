@@ -57,6 +57,16 @@ namespace CMDB
             NavigationService.Navigate(new WizardPage(new ModifyAnalysis.SelectActionPage()));
         }
 
+        private void UsePredefinedCompoundsClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new SelectTemplatesPage(false)));
+        }
+
+        private void UsePredefinedAnalysisClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new SelectTemplatesPage(true)));
+        }
+
         private void UpdateRTClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new UpdateRT.SelectAnalysisPage(new WizardData.UpdateRTWizard())));

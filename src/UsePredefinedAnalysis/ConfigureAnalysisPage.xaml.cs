@@ -280,7 +280,7 @@ namespace CMDB.UsePredefinedAnalysis
         /// </summary>
         private static bool ConfirmOverwrite(string title, string message)
         {
-            if (MessageWindow.ShowWarning(MessageWindow.MWType.MT_OKCANCEL, title, message) == MessageWindow.MWResult.MR_OK)
+            if (MessageWindow.ShowWarning(MessageWindow.MWType.MT_OKCANCEL, title, message) == MessageWindow.MWResult.MW_OK)
             {
                 return true;
             }
@@ -487,7 +487,7 @@ namespace CMDB.UsePredefinedAnalysis
             set
             {
                 (Data as SelectAnalysisWizardData).CreateMethodMS = value;
-                NotifyPropertyChanged("CreateMethodMS");
+                NotifyPropertyChanged("CreateMSMethod");
             }
         }
         public bool CreateQuanMethod
@@ -499,7 +499,7 @@ namespace CMDB.UsePredefinedAnalysis
             set
             {
                 (Data as SelectAnalysisWizardData).CreateMethodQuan = value;
-                NotifyPropertyChanged("CreateMethodQuan");
+                NotifyPropertyChanged("CreateQuanMethod");
             }
         }
         public bool CreateSampleList
@@ -511,7 +511,7 @@ namespace CMDB.UsePredefinedAnalysis
             set
             {
                 (Data as SelectAnalysisWizardData).CreateMethodSample = value;
-                NotifyPropertyChanged("CreateMethodSample");
+                NotifyPropertyChanged("CreateSampleList");
             }
         }
 

@@ -13,7 +13,6 @@ using System.Threading;
 using System.IO;
 using ResourceClassLibrary;
 using System.ComponentModel;
-using UtilityClassLibrary.SummaryBuilder;
 using MassSpectrometerClassLibrary;
 using MassLynxClassLibrary;
 using WizardData;
@@ -21,11 +20,10 @@ using CMDB.WizardFramework;
 using System.Windows.Threading;
 using CMDB.Controls;
 using UserInterfaceLibrary;
-using CMDB.DatabaseAccess;
 
 namespace CMDB.UsePredefinedCompounds
 {
-    public partial class ConfigureCompoundsPage : Page, IWizardPage, IWizardPageUpdateButtons, INotifyPropertyChanged, IWizardPageGoForwardProcess, IWizardCancel
+    public partial class ConfigureCompoundsPage : Page, IWizardPage, IWizardPageUpdateButtons, INotifyPropertyChanged, IWizardPageGoForwardProcess, IWizardCancel, IWizardPageMenu
     {
         WizardData.WizardData data;
         public WizardData.WizardData Data
@@ -217,11 +215,11 @@ namespace CMDB.UsePredefinedCompounds
             }
 
             // Create the compound dataset for the acquisition mode
-            if ((GlobalObjects.OptionsMode & (CompoundOptions.Q2_UQ | CompoundOptions.Q2_TQ)) > 0)
+            if (CompoundDatabase.IsMRM(GlobalObjects.OptionsMode))
             {
                 (Data as SelectCompoundsWizardData).CompositeCompoundDataset = new CompositeCompoundDataSetMRM((Data as SelectCompoundsWizardData).IonDetailsIDs);
             }
-            else if ((GlobalObjects.OptionsMode & (CompoundOptions.Q1_UQ | CompoundOptions.Q1_TQ)) > 0)
+            else if (CompoundDatabase.IsSIR(GlobalObjects.OptionsMode))
             {
                 (Data as SelectCompoundsWizardData).CompositeCompoundDataset = new CompositeCompoundDataSetSIR((Data as SelectCompoundsWizardData).IonDetailsIDs);
             }
@@ -300,9 +298,8 @@ namespace CMDB.UsePredefinedCompounds
 
         private bool ConfirmOverwrite(string title, string message)
         {
-            // Only a result of None counts as confirmation here, so the meaning of ShowWarning's
-            // return value decides whether files get overwritten.
-            if (MessageBoxResult.None == MessageWindow.ShowWarning(MessageWindow.MWType.MT_OKCANCEL, title, message))
+            // Only OK counts as confirmation here.
+            if (MessageWindow.MWResult.MW_OK == MessageWindow.ShowWarning(MessageWindow.MWType.MT_OKCANCEL, title, message))
             {
                 return true;
             }

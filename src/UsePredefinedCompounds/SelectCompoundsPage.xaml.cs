@@ -82,7 +82,7 @@ namespace CMDB.UsePredefinedCompounds
 
             // setup the drag and drop
             DragDropHelper dragDropHelper = new DragDropHelper(compoundsChooser.availableListView,
-                compoundsChooser.selectedListView, new DropEventHandler(DropUpdate), DragDropHelper.MODE.DYNAMIC_SOURCE_ITEMS);
+                compoundsChooser.selectedListView, new CMDB.Controls.DropEventHandler(DropUpdate), DragDropHelper.MODE.DYNAMIC_SOURCE_ITEMS);
 
             // Set up the drag and drop control delegates
             dragDropHelper.CanAdd = new GlobalItemChooser.CanAddDelegate(CanAddItems);
@@ -100,7 +100,7 @@ namespace CMDB.UsePredefinedCompounds
             availableListManager.SetDefaultColumnVisibility("CAS", false);
             availableListManager.SetDefaultColumnVisibility("Formula", false);
 
-            availableListManager.CreateContextMenu(this);
+            availableListManager.CreateContextMenu<SelectCompoundsPage>(this);
 
             // Setup the list manager for the selected list
             selectedListManager = new ListStateManager(
@@ -112,7 +112,7 @@ namespace CMDB.UsePredefinedCompounds
             selectedListManager.SetDefaultColumnVisibility("CAS", false);
             selectedListManager.SetDefaultColumnVisibility("Formula", false);
 
-            selectedListManager.CreateContextMenu(this);
+            selectedListManager.CreateContextMenu<SelectCompoundsPage>(this);
         }
 
         #endregion
@@ -474,6 +474,7 @@ namespace CMDB.UsePredefinedCompounds
         public IWizardPage ForwardPage()
         {
             // go to the next page
+            (Data as SelectCompoundsWizardData).IonDetailsIDs.Clear();
             foreach (CompoundsAggregateDataRow cmpd in selectedCompounds)
                 (Data as SelectCompoundsWizardData).IonDetailsIDs.Add(cmpd.IonDetailsID);
 

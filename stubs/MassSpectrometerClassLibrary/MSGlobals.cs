@@ -15,7 +15,8 @@ namespace MassSpectrometerClassLibrary
     {
         IT_UNKNOWN,
         IT_ACQ,
-        LCMalachite
+        LCMalachite,
+        Unvalidated
     }
 
     /// <summary>

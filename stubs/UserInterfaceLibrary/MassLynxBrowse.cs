@@ -62,6 +62,31 @@ namespace UserInterfaceLibrary
             }
         }
 
+        /// <summary>
+        /// Asks for a project folder, starting at project; false when cancelled.
+        /// </summary>
+        public static bool BrowseForProject(ref string project)
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+            {
+                dialog.SelectedPath = project;
+                if (dialog.ShowDialog() != DialogResult.OK)
+                {
+                    return false;
+                }
+                project = dialog.SelectedPath;
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// True when path names an existing folder.
+        /// </summary>
+        public static bool IsPathOK(string path)
+        {
+            return !string.IsNullOrEmpty(path) && Directory.Exists(path);
+        }
+
         private static string BrowseInProject(string project, string currentFile, string title)
         {
             OpenFileDialog dialog = new OpenFileDialog();
