@@ -97,17 +97,13 @@ namespace CMDB.ImportCompound
         {
             // Copies the choices on this page into the shared preferences before the import
             // starts, so they are not lost when the processor runs.
+            SaveImportSelections();
             ImportPreferencesManager.Instance.CopyFrom(ImportPrefsMgr);     //Update the Preferences to reflect what the user has chosen.
 
-            // Going back and forward again reuses the existing processor, so conversion data is
-            // captured only on the first pass and later changes to the check box or mapping are
-            // not applied to it.
-            if (importWizProc == null) //if we are same instance as earlier we should just do the earlier. Hence use instance variable.
-            {
-                (Data as WizardData.ImportWizardData).ConversionData = GetConversionData();
-                importWizProc = new ImportWizardProcessor(data);
-
-            }
+            // Each pass makes its own processor with the conversion chosen now, as the report
+            // page disposes the one it was handed.
+            (Data as WizardData.ImportWizardData).ConversionData = GetConversionData();
+            importWizProc = new ImportWizardProcessor(data);
             importWizProc.StartProcess();
 
             return true;

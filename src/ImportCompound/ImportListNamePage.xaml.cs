@@ -9,7 +9,6 @@ using System.Windows.Input;
 using WizardData;
 using CMDB.Controls;
 using CMDB.WizardFramework;
-using MassLynxSecurity;
 using UtilityClassLibrary;
 using UserInterfaceLibrary;
 using ConeVoltageConversionClassLibrary;

@@ -5,5 +5,11 @@ namespace WizardData
     /// </summary>
     public class WizardData
     {
+        /// <summary>
+        /// Lets go of the data once its wizard is done; nothing it holds needs releasing.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }

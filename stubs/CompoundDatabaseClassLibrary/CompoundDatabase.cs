@@ -150,6 +150,14 @@ namespace CompoundDatabaseClassLibrary
         }
 
         /// <summary>
+        /// The names of the columns of table.
+        /// </summary>
+        internal IEnumerable<string> ColumnsOf(string table)
+        {
+            return data.Tables[table].Columns.Cast<DataColumn>().Select(column => column.ColumnName);
+        }
+
+        /// <summary>
         /// The row of table with the key id, or null.
         /// </summary>
         internal System.Data.DataRow Find(string table, int id)

@@ -260,6 +260,22 @@ namespace ConeVoltageConversionClassLibrary
     }
 
     /// <summary>
+    /// Whether an import converts the cone voltages it reads, and with which mapping.
+    /// </summary>
+    public class ConversionData
+    {
+        /// <summary>
+        /// Whether cone voltages are converted.
+        /// </summary>
+        public bool ConvertConeVoltages { get; set; }
+
+        /// <summary>
+        /// The mapping they are converted with.
+        /// </summary>
+        public InstrumentMapping InstrumentMapping { get; set; }
+    }
+
+    /// <summary>
     /// Message text of exceptions.
     /// </summary>
     public static class Common

@@ -19,6 +19,17 @@ namespace UserInterfaceLibrary
         }
 
         /// <summary>
+        /// Asks for an existing file, starting in the folder initialDir with the name of fileName.
+        /// </summary>
+        public static string BrowseOpenFileDialogSpecifyBoth(string initialDir, string fileName, string title, string filter)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.FileName = Path.GetFileName(fileName);
+            dialog.InitialDirectory = initialDir;
+            return Browse(dialog, null, title, filter);
+        }
+
+        /// <summary>
         /// Asks for a file to write, starting at initialFile.
         /// </summary>
         public static string BrowseSaveFileDialog(string initialFile, string title, string filter)

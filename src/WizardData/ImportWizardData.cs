@@ -1,0 +1,138 @@
+using ConeVoltageConversionClassLibrary;
+using ImporterClassLibrary.Preferences;
+using UtilityClassLibrary;
+
+namespace WizardData
+{
+    /// <summary>
+    /// Base of the data of the import wizards: the preferences the import is run with, the cone
+    /// voltage conversion chosen, and what the import reports.
+    /// </summary>
+    public class ImportWizardData : WizardData
+    {
+        private bool importIonDetails;
+        private string summary = "";
+        private SummaryBuilder summaryBuilder = new SummaryBuilder();
+        private string reportFileName = "";
+        private bool showIonDetailsPage = true;
+        private ImportPreferencesManager importPrefsMgr = new ImportPreferencesManager();
+        private ConversionData conversionData = null;
+        private ModifyAnalysisWizardData newAnalysisData;
+
+        /// <summary>
+        /// Creates the data of an import of compounds with their ion details, or of compounds only
+        /// when importIonDetails is false; the preferences start as the ones last used.
+        /// </summary>
+        public ImportWizardData(bool importIonDetails)
+        {
+            this.importIonDetails = importIonDetails;
+            importPrefsMgr.CopyFrom(ImportPreferencesManager.Instance);
+            newAnalysisData = new ModifyAnalysisWizardData(ModifyAnalysisWizardData.ModifyType.Import5PartMethod);
+            newAnalysisData.Parent = this;
+        }
+
+        /// <summary>
+        /// Whether the ion details are imported with the compounds.
+        /// </summary>
+        public bool ImportIonDetails
+        {
+            get
+            {
+                return importIonDetails;
+            }
+        }
+
+        /// <summary>
+        /// What a successful import did, for the summary page.
+        /// </summary>
+        public string Summary
+        {
+            get
+            {
+                return summary;
+            }
+            set
+            {
+                summary = value;
+            }
+        }
+
+        /// <summary>
+        /// Why a failed import failed, for the report page.
+        /// </summary>
+        public SummaryBuilder SummaryBuilder
+        {
+            get
+            {
+                return summaryBuilder;
+            }
+        }
+
+        /// <summary>
+        /// The file the report is kept in.
+        /// </summary>
+        public string ReportFileName
+        {
+            get
+            {
+                return reportFileName;
+            }
+            set
+            {
+                reportFileName = value;
+            }
+        }
+
+        /// <summary>
+        /// Whether the ion details preferences page follows the compound preferences page.
+        /// </summary>
+        public bool ShowIonDetailsPage
+        {
+            get
+            {
+                return showIonDetailsPage;
+            }
+            set
+            {
+                showIonDetailsPage = value;
+            }
+        }
+
+        /// <summary>
+        /// The preferences chosen in this wizard.
+        /// </summary>
+        public ImportPreferencesManager ImportPrefsMgr
+        {
+            get
+            {
+                return importPrefsMgr;
+            }
+        }
+
+        /// <summary>
+        /// Whether and how the cone voltages read are converted.
+        /// </summary>
+        public ConversionData ConversionData
+        {
+            get
+            {
+                return conversionData;
+            }
+            set
+            {
+                conversionData = value;
+            }
+        }
+
+        /// <summary>
+        /// The analysis that an import making one hands on to the analysis wizard.
+        /// </summary>
+        public ModifyAnalysisWizardData NewAnalysisData
+        {
+            get
+            {
+                return newAnalysisData;
+            }
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CMDB.ImportCompound;
+using CompoundDatabaseClassLibrary;
+using ConeVoltageConversionClassLibrary;
+using ImporterClassLibrary;
+using ImporterClassLibrary.Preferences;
+using WizardData;
+using Xunit;
+
+namespace CMDB.Tests
+{
+    /// <summary>
+    /// The import wizard's jobs, run through ImportFileWizardData and ImportWizardProcessor as
+    /// ConeVoltageConversionStylePage runs them, with the preferences the pages copy into
+    /// ImportPreferencesManager.Instance. A failed import reports through SummaryBuilder, whose
+    /// colours are WPF's, so it cannot run here.
+    /// </summary>
+    public class ImportCompoundTests
+    {
+        private const string Header = "Name,Formula,CAS,IonMode,ParentMass,ProductMass,ConeVoltage,CollisionEnergy,RT";
+
+        private static ImportFileWizardData Run(CompoundAndIonImporter.IMPORT_MODE mode, bool importIonDetails, params string[] lines)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "CMDB.Tests", Path.GetRandomFileName() + ".csv");
+            File.WriteAllLines(file, lines);
+            ImportPreferencesManager.Instance.CopyFrom(new ImportPreferencesManager());
+            ImportFileWizardData data = new ImportFileWizardData(importIonDetails) { ImportFileName = file, ImportMode = mode };
+            ImportPreferencesManager.Instance.CopyFrom(data.ImportPrefsMgr);
+            return data;
+        }
+
+        private static bool Import(ImportFileWizardData data)
+        {
+            ImportWizardProcessor processor = new ImportWizardProcessor(data);
+            processor.StartProcess();
+            return processor.ImportSuccessful;
+        }
+
+        private static List<T> Rows<T>(Dataset dataset)
+        {
+            return TestDatabase.Filled(dataset, TestDatabase.Saved()).Dic.Values.Cast<T>().ToList();
+        }
+
+        [Fact]
+        public void ImportingCompoundsWithIonDetailsAddsTheirTransitions()
+        {
+            TestDatabase.Create();
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.MRM_WITH_SINGLE_INLET, true, Header,
+                "Caffeine,C8H10N4O2,58-08-2,ES+,195.1,138.1,30,20,",
+                "caffeine ,,,ES+,195.1,110.1,30,25,",
+                "\"Atrazine, technical\",C8H14ClN5,,ES+,216.1,174.1,35,18,");
+
+            Assert.True(Import(data));
+
+            List<CompoundDataRow> compounds = Rows<CompoundDataRow>(new CompoundDataset());
+            Assert.Equal(new[] { "Caffeine", "Atrazine, technical" }, compounds.Select(c => c.Name));
+            List<IonDetailsDataRow> ions = Rows<IonDetailsDataRow>(new IonDetailsDataSet());
+            Assert.Equal(2, ions.Count);
+            Assert.All(ions, ion => Assert.Equal((int)CompoundDatabase.TransMode.QUALIFIER_ION, ion.Type));
+            Assert.True(ions[0].AcquisitionDetails2 > 0);
+            Assert.Equal(new[] { 138.1f, 110.1f, 174.1f }, Rows<MRMAcquisitionDetailsDataRow>(new MRMAcquisitionDetailsDataSet()).Select(t => t.ProductMass));
+            Assert.Contains("Compounds: 2 added", data.Summary);
+        }
+
+        [Fact]
+        public void ImportingCompoundsOnlyAddsNoIonDetails()
+        {
+            TestDatabase.Create();
+            Assert.True(Import(Run(CompoundAndIonImporter.IMPORT_MODE.COMPOUNDS, false, Header, "Caffeine,C8H10N4O2,,ES+,195.1,138.1,30,20,")));
+
+            Assert.Single(Rows<CompoundDataRow>(new CompoundDataset()));
+            Assert.Empty(Rows<IonDetailsDataRow>(new IonDetailsDataSet()));
+        }
+
+        [Fact]
+        public void CreatingAnAnalysisFromAListKeepsTheRetentionTimes()
+        {
+            TestDatabase.Create();
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.SIR_LC, true, Header, "Caffeine,,,ES+,195.1,,30,,2.5");
+
+            Assert.True(Import(data));
+
+            AnalysesDataRow analysis = Rows<AnalysesDataRow>(new AnalysesDataset()).Single();
+            Assert.Equal(Path.GetFileNameWithoutExtension(data.ImportFileName), analysis.Name);
+            QuantitationDetailsDataRow quantitation = Rows<QuantitationDetailsDataRow>(new QuantitationDetailsDataSet()).Single();
+            Assert.Equal(analysis.MethodID, quantitation.QuantitationDetails_MethodID);
+            Assert.Equal(2.5f, quantitation.QuantitationDetails_RT);
+            Assert.Equal(quantitation.QuantitationDetails_IonDetailsID, Rows<CompoundsInAnalysesDataRow>(new CompoundsInAnalysesDataSet(analysis.AnalysisID)).Single().IonDetailsID);
+            Assert.Equal(195.1f, Rows<SIRAcquisitionDetailsDataRow>(new SIRAcquisitionDetailsDataSet()).Single().Mass);
+        }
+
+        [Fact]
+        public void ExistingCompoundsAreKeptOverwrittenOrUpdatedAsThePreferenceSays()
+        {
+            TestDatabase.Create();
+            Assert.True(Import(Run(CompoundAndIonImporter.IMPORT_MODE.COMPOUNDS, false, Header, "Caffeine,C8H10N4O2,58-08-2")));
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.COMPOUNDS, false, Header, "CAFFEINE,C8H10N4O3", "Atrazine");
+            ImportPreferencesManager.Instance.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IGNORE_NEW_ITEM;
+
+            Assert.True(Import(data));
+            Assert.Equal("C8H10N4O2", Rows<CompoundDataRow>(new CompoundDataset()).Single().Formula);
+            Assert.Contains("1 kept, 1 ignored", data.Summary);
+
+            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.UPDATE_EXISTING_ITEM;
+            Assert.True(Import(data));
+            CompoundDataRow compound = Rows<CompoundDataRow>(new CompoundDataset()).Single();
+            Assert.Equal(new[] { "Caffeine", "C8H10N4O3", "58-08-2" }, new[] { compound.Name, compound.Formula, compound.CAS });
+
+            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.OVERWRITE_EXISTING_ITEM;
+            Assert.True(Import(data));
+            Assert.Equal("", Rows<CompoundDataRow>(new CompoundDataset()).Single().CAS);
+        }
+    }
+}
