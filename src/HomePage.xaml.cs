@@ -57,6 +57,11 @@ namespace CMDB
             NavigationService.Navigate(new WizardPage(new ModifyAnalysis.SelectActionPage()));
         }
 
+        private void ImportClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new ImportCompound.ImportStylePage()));
+        }
+
         private void UsePredefinedCompoundsClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new SelectTemplatesPage(false)));

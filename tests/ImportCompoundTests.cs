@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CMDB.ImportCompound;
+using CMDB.ImportCompound.MultipleFileImporters;
 using CompoundDatabaseClassLibrary;
 using ConeVoltageConversionClassLibrary;
 using ImporterClassLibrary;
@@ -21,17 +22,32 @@ namespace CMDB.Tests
     {
         private const string Header = "Name,Formula,CAS,IonMode,ParentMass,ProductMass,ConeVoltage,CollisionEnergy,RT";
 
+        /// <summary>
+        /// Each test starts from the preferences' defaults.
+        /// </summary>
+        public ImportCompoundTests()
+        {
+            ImportPreferencesManager.Instance.CopyFrom(new ImportPreferencesManager());
+        }
+
         private static ImportFileWizardData Run(CompoundAndIonImporter.IMPORT_MODE mode, bool importIonDetails, params string[] lines)
         {
             string file = Path.Combine(Path.GetTempPath(), "CMDB.Tests", Path.GetRandomFileName() + ".csv");
             File.WriteAllLines(file, lines);
-            ImportPreferencesManager.Instance.CopyFrom(new ImportPreferencesManager());
             ImportFileWizardData data = new ImportFileWizardData(importIonDetails) { ImportFileName = file, ImportMode = mode };
             ImportPreferencesManager.Instance.CopyFrom(data.ImportPrefsMgr);
             return data;
         }
 
-        private static bool Import(ImportFileWizardData data)
+        private static string Write(string name, params string[] lines)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "CMDB.Tests", Path.GetRandomFileName(), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        private static bool Import(ImportWizardData data)
         {
             ImportWizardProcessor processor = new ImportWizardProcessor(data);
             processor.StartProcess();
@@ -111,6 +127,77 @@ namespace CMDB.Tests
             ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.OVERWRITE_EXISTING_ITEM;
             Assert.True(Import(data));
             Assert.Equal("", Rows<CompoundDataRow>(new CompoundDataset()).Single().CAS);
+        }
+
+        [Fact]
+        public void ImportingAFolderOfOptimisedMSMethodsAddsTheFilesOfTheModesKind()
+        {
+            TestDatabase.Create();
+            string file = Write("Caffeine_MRM.exp", "Template=1", "Function=1;Compound=Caffeine;IonMode=ES+;ParentMass=195.1;ProductMass=138.1;CV=30;CE=20",
+                "Function=2;Compound=Caffeine;IonMode=ES+;ParentMass=195.1;ProductMass=110.1;CV=30;CE=25;RT=2.5");
+            ImportQuanOptimiseDirectoryWizardData data = new ImportQuanOptimiseDirectoryWizardData(true, QuanOptimiseMultipleMSMethodsImporter.GetFileFilter(CompoundDatabase.TransMode.TM_MRM));
+            Assert.True(data.FileFilter.IsMatch(Path.GetFileName(file)));
+            Assert.False(data.FileFilter.IsMatch("Caffeine_SIR.exp"));
+            data.FileNames.Add(file);
+
+            Assert.True(Import(data));
+
+            Assert.Equal("Caffeine", Rows<CompoundDataRow>(new CompoundDataset()).Single().Name);
+            Assert.Equal((int)CompoundDatabase.TransMode.QUALIFIER_ION, Rows<IonDetailsDataRow>(new IonDetailsDataSet()).Single().Type);
+            Assert.Equal(new[] { 20.0f, 25.0f }, Rows<MRMAcquisitionDetailsDataRow>(new MRMAcquisitionDetailsDataSet()).Select(t => t.CE));
+        }
+
+        [Fact]
+        public void ImportingASpectralLibraryAddsEachEntrysIonAtItsBasePeakWithItsSpectrum()
+        {
+            TestDatabase.Create();
+            ImportNistLibraryWizardData data = new ImportNistLibraryWizardData(true);
+            data.ImportFileName = Write("library.msp", "Name: Caffeine", "Formula: C8H10N4O2", "CAS#: 58-08-2", "IonMode: ES+", "Num Peaks: 2", "138.1 999", "195.1 400");
+
+            Assert.True(Import(data));
+
+            Assert.Equal("58-08-2", Rows<CompoundDataRow>(new CompoundDataset()).Single().CAS);
+            IonDetailsDataRow ion = Rows<IonDetailsDataRow>(new IonDetailsDataSet()).Single();
+            Assert.Equal(138.1f, Rows<SIRAcquisitionDetailsDataRow>(new SIRAcquisitionDetailsDataSet()).Single().Mass);
+            Assert.Equal("138.1 999; 195.1 400", Rows<SpectrumDataRow>(new SpectrumDataset()).Single(spectrum => spectrum.SpectrumID == ion.SpectrumID).Spectrum);
+        }
+
+        [Fact]
+        public void AnExistingIonIsKeptOverwrittenOrUpdatedAsThePreferenceSays()
+        {
+            TestDatabase.Create();
+            Assert.True(Import(Run(CompoundAndIonImporter.IMPORT_MODE.MRM_WITH_SINGLE_INLET, true, Header, "Caffeine,,,ES+,195.1,138.1,30,20,")));
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.MRM_WITH_SINGLE_INLET, true, Header, "Caffeine,,,ES+,195.1,138.1,35,22,", "Caffeine,,,ES+,195.1,110.1,30,25,");
+
+            Assert.True(Import(data));
+            Assert.Equal(new[] { 20.0f }, Rows<MRMAcquisitionDetailsDataRow>(new MRMAcquisitionDetailsDataSet()).Select(t => t.CE));
+
+            ImportPreferencesManager.Instance.AcquisitionImportPrefs.ExistingItemImportModeForExistingCompoundMIM = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.UPDATE_EXISTING_ITEM;
+            Assert.True(Import(data));
+            Assert.Equal(new[] { 22.0f, 25.0f }, Rows<MRMAcquisitionDetailsDataRow>(new MRMAcquisitionDetailsDataSet()).Select(t => t.CE));
+
+            data = Run(CompoundAndIonImporter.IMPORT_MODE.MRM_WITH_SINGLE_INLET, true, Header, "Caffeine,,,ES+,195.1,100.1,30,15,");
+            ImportPreferencesManager.Instance.AcquisitionImportPrefs.ExistingItemImportModeForExistingCompoundMIM = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.OVERWRITE_EXISTING_ITEM;
+            Assert.True(Import(data));
+            IonDetailsDataRow ion = Rows<IonDetailsDataRow>(new IonDetailsDataSet()).Single();
+            MRMAcquisitionDetailsDataRow transition = Rows<MRMAcquisitionDetailsDataRow>(new MRMAcquisitionDetailsDataSet()).Single();
+            Assert.Equal(new[] { transition.AcquisitionDetailsID, 0 }, new[] { ion.AcquisitionDetails1, ion.AcquisitionDetails2 });
+            Assert.Equal(100.1f, transition.ProductMass);
+        }
+
+        [Fact]
+        public void ConeVoltagesAreConvertedOnlyWithAChosenMapping()
+        {
+            TestDatabase.Create();
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.SIR_1INLET, true, Header, "Caffeine,,,ES+,195.1,,30,,");
+            data.ConversionData = new ConversionData { ConvertConeVoltages = true };
+            Assert.True(Import(data));
+            Assert.Equal(30.0f, Rows<SIRAcquisitionDetailsDataRow>(new SIRAcquisitionDetailsDataSet()).Single().CV);
+
+            TestDatabase.Create();
+            data.ConversionData.InstrumentMapping = new InstrumentMapping("Doubling", new[] { new KeyValuePair<float, float>(10, 20), new KeyValuePair<float, float>(20, 40) });
+            Assert.True(Import(data));
+            Assert.Equal(60.0f, Rows<SIRAcquisitionDetailsDataRow>(new SIRAcquisitionDetailsDataSet()).Single().CV);
         }
     }
 }

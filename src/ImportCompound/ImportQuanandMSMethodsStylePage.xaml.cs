@@ -92,12 +92,21 @@ namespace CMDB.ImportCompound
                 MSMethodFileName = (Data as ImportMSAndQuanMethodsWizardData).MSMethodFileName;
                 QuanMethodFileName = (Data as ImportMSAndQuanMethodsWizardData).QuanMethodFileName;
             }
-            // A new map is built on every Loaded event, so returning to this page re-maps the
-            // analysis and methods tables.
+            // A new map is built on every Loaded event and disposed on Unloaded, so returning to
+            // this page re-maps the analysis and methods tables.
             importTargetDatabaseMap = new ImportMap(GlobalDatabase.DB, GlobalObjects.OptionsMode);
             importTargetDatabaseMap.MapAnalysisTable();
             importTargetDatabaseMap.MapMethodsTable();
             SetupAvailableInstruments();
+        }
+
+        protected void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (importTargetDatabaseMap != null)
+            {
+                importTargetDatabaseMap.Dispose();
+                importTargetDatabaseMap = null;
+            }
         }
 
         private void SetupAvailableInstruments()
@@ -268,9 +277,7 @@ namespace CMDB.ImportCompound
             set
             {
                 (Data as ImportMSAndQuanMethodsWizardData).SourceInstrument = value;
-                // The change notification uses the name "SelectedInstrument", not the property's
-                // own name, so bindings to SourceInstrument are not told about it.
-                NotifyPropertyChanged("SelectedInstrument");
+                NotifyPropertyChanged("SourceInstrument");
             }
         }
 

@@ -1,5 +1,8 @@
+using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using CMDB.ImportCompound;
 using CMDB.WizardFramework;
 using ResourceClassLibrary;
 using WizardData;
@@ -137,13 +140,25 @@ namespace CMDB.ModifyAnalysis
             analysis.AnalysisInfo = analysisInfo.Text.Trim();
 
             bool result;
-            using (AnalysisModifier modifier = new AnalysisModifier(analysis, GlobalDatabase.DB, GlobalObjects.OptionsMode))
+            string failure = ResourceMgr.GetString("NameAnalysis_SaveFailed");
+            if (analysis.ModificationType == ModifyAnalysisWizardData.ModifyType.Import5PartMethod)
             {
-                result = modifier.DoModify();
+                // The analysis is made by the import that the import wizard's data describes.
+                ImportWizardProcessor processor = new ImportWizardProcessor(analysis.Parent);
+                processor.StartProcess();
+                result = processor.ImportSuccessful;
+                failure = string.Join(Environment.NewLine, ((ImportWizardData)analysis.Parent).SummaryBuilder.Items.Select(item => item.Content));
+            }
+            else
+            {
+                using (AnalysisModifier modifier = new AnalysisModifier(analysis, GlobalDatabase.DB, GlobalObjects.OptionsMode))
+                {
+                    result = modifier.DoModify();
+                }
             }
             if (!result)
             {
-                MessageWindow.ShowError(MessageWindow.MWType.MT_OK, PageTitle, ResourceMgr.GetString("NameAnalysis_SaveFailed"));
+                MessageWindow.ShowError(MessageWindow.MWType.MT_OK, PageTitle, failure);
             }
             return result;
         }

@@ -5,12 +5,7 @@ namespace WizardData
     /// </summary>
     public class ImportBaseFileWizardData : ImportWizardData
     {
-        /// <summary>
-        /// The registry key of the file chosen last.
-        /// </summary>
-        private const string RegistryKey = @"Software\Velrevel\CompoundDatabase\Import";
-
-        private string importFileName = "";
+        private string importFileName;
 
         /// <summary>
         /// Creates the data, with the file chosen last.
@@ -18,24 +13,15 @@ namespace WizardData
         public ImportBaseFileWizardData(bool importIonDetails)
             : base(importIonDetails)
         {
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegistryKey))
-            {
-                if (key != null)
-                {
-                    importFileName = (string)key.GetValue("ImportFileName", importFileName);
-                }
-            }
+            importFileName = ReadFileName("ImportFileName");
         }
 
         /// <summary>
         /// Keeps the file for the next time an import runs.
         /// </summary>
-        public void WriteToRegistry()
+        public override void WriteToRegistry()
         {
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryKey))
-            {
-                key.SetValue("ImportFileName", importFileName);
-            }
+            WriteFileName("ImportFileName", importFileName);
         }
 
         /// <summary>

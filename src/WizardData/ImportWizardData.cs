@@ -10,6 +10,11 @@ namespace WizardData
     /// </summary>
     public class ImportWizardData : WizardData
     {
+        /// <summary>
+        /// The registry key of the files chosen last.
+        /// </summary>
+        private const string RegistryKey = @"Software\Velrevel\CompoundDatabase\Import";
+
         private bool importIonDetails;
         private string summary = "";
         private SummaryBuilder summaryBuilder = new SummaryBuilder();
@@ -29,6 +34,35 @@ namespace WizardData
             importPrefsMgr.CopyFrom(ImportPreferencesManager.Instance);
             newAnalysisData = new ModifyAnalysisWizardData(ModifyAnalysisWizardData.ModifyType.Import5PartMethod);
             newAnalysisData.Parent = this;
+        }
+
+        /// <summary>
+        /// Keeps the files chosen for the next time an import runs; this data keeps none.
+        /// </summary>
+        public virtual void WriteToRegistry()
+        {
+        }
+
+        /// <summary>
+        /// The file kept under name, or an empty string.
+        /// </summary>
+        protected static string ReadFileName(string name)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegistryKey))
+            {
+                return key == null ? "" : (string)key.GetValue(name, "");
+            }
+        }
+
+        /// <summary>
+        /// Keeps the file under name.
+        /// </summary>
+        protected static void WriteFileName(string name, string file)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryKey))
+            {
+                key.SetValue(name, file);
+            }
         }
 
         /// <summary>

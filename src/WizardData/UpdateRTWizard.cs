@@ -206,7 +206,7 @@ namespace WizardData
             RawFileAccessor rawFileAccessor = new RawFileAccessor();
             if (rawFileAccessor.LoadFile(rawFile))
             {
-                MSGlobals.CurrentInstrument = new Instrument(rawFileAccessor.InstrumentType);
+                MSGlobals.CurrentInstrument = new MSInstrument(rawFileAccessor.InstrumentType);
             }
         }
 

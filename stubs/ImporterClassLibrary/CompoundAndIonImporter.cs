@@ -22,7 +22,7 @@ namespace ImporterClassLibrary
     /// <summary>
     /// Imports a spreadsheet or list file.
     /// </summary>
-    public class CompoundAndIonImporter
+    public class CompoundAndIonImporter : FileImporter
     {
         /// <summary>
         /// What an import reads and writes: compounds only; SIR or MRM ions, for one inlet or
@@ -51,39 +51,15 @@ namespace ImporterClassLibrary
         private static readonly string[] Columns = { "NAME", "FORMULA", "MASS", "CAS", "IONMODE", "PARENTMASS", "PRODUCTMASS", "CONEVOLTAGE", "COLLISIONENERGY", "RT" };
 
         private IMPORT_MODE mode;
-        private ImportWriter writer;
-        private List<string> errors = new List<string>();
 
         /// <summary>
         /// Creates the importer into db in mode, with the preferences and cone voltage conversion
         /// given; refresh, when not null, is called after the database changes.
         /// </summary>
         public CompoundAndIonImporter(CompoundDatabase db, IMPORT_MODE mode, ImportPreferencesManager preferences, ConversionData conversion, CompoundDatabase.DatabaseUpdateEventHandler refresh)
+            : base(db, new DBUpdater(db, refresh), preferences, conversion)
         {
             this.mode = mode;
-            writer = new ImportWriter(db, refresh, preferences, conversion);
-        }
-
-        /// <summary>
-        /// Why the last import failed, a line a fault.
-        /// </summary>
-        public List<string> Errors
-        {
-            get
-            {
-                return errors;
-            }
-        }
-
-        /// <summary>
-        /// What the last import wrote.
-        /// </summary>
-        public string Summary
-        {
-            get
-            {
-                return writer.Summary;
-            }
         }
 
         /// <summary>
@@ -94,9 +70,9 @@ namespace ImporterClassLibrary
         /// </summary>
         public bool Import(string fileName, bool importIons)
         {
-            errors.Clear();
+            Errors.Clear();
             List<ImportRecord> records = Read(fileName);
-            if (errors.Count > 0)
+            if (Errors.Count > 0)
             {
                 return false;
             }
@@ -110,32 +86,27 @@ namespace ImporterClassLibrary
                 ionType = CompoundDatabase.TransMode.TARGET_ION;
             }
             string analysisName = mode == IMPORT_MODE.MRM_WITH_MULTI_INLET || mode == IMPORT_MODE.SIR_LC ? Path.GetFileNameWithoutExtension(fileName) : null;
-            return writer.Write(records, importIons && mode != IMPORT_MODE.COMPOUNDS, ionType, analysisName, errors);
+            return Writer.Write(records, importIons && mode != IMPORT_MODE.COMPOUNDS, ionType, Errors, analysisName);
         }
 
         private List<ImportRecord> Read(string fileName)
         {
             List<ImportRecord> records = new List<ImportRecord>();
-            string[] lines;
-            try
+            string[] lines = ReadLines(fileName);
+            if (Errors.Count > 0)
             {
-                lines = File.ReadAllLines(fileName);
-            }
-            catch (Exception exception)
-            {
-                errors.Add(exception.Message);
                 return records;
             }
             if (lines.Length == 0 || lines[0].Trim().Length == 0)
             {
-                errors.Add("The file is empty: its first line must name the columns.");
+                Errors.Add("The file is empty: its first line must name the columns.");
                 return records;
             }
             char separator = lines[0].Contains('\t') ? '\t' : ',';
             List<string> header = Split(lines[0], separator).Select(name => name.Replace(" ", "").ToUpperInvariant()).ToList();
             if (!header.Contains("NAME"))
             {
-                errors.Add("The first line names no Name column.");
+                Errors.Add("The first line names no Name column.");
                 return records;
             }
             for (int line = 1; line < lines.Length; line++)
@@ -163,7 +134,7 @@ namespace ImporterClassLibrary
                 };
                 if (record.Name.Length == 0)
                 {
-                    errors.Add(string.Format("Line {0}: the compound has no name.", line + 1));
+                    Errors.Add(string.Format("Line {0}: the compound has no name.", line + 1));
                 }
                 records.Add(record);
             }
@@ -172,17 +143,7 @@ namespace ImporterClassLibrary
 
         private float? Number(Dictionary<string, string> values, string column, int line)
         {
-            float number;
-            if (values[column].Length == 0)
-            {
-                return null;
-            }
-            if (!float.TryParse(values[column], NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-            {
-                errors.Add(string.Format("Line {0}: {1} \"{2}\" is not a number.", line, column, values[column]));
-                return null;
-            }
-            return number;
+            return Number(values[column], string.Format("Line {0}: {1}", line, column));
         }
 
         private static List<string> Split(string line, char separator)

@@ -31,6 +31,7 @@ namespace ImporterClassLibrary
         internal float? ConeVoltage;
         internal float? CollisionEnergy;
         internal float? RT;
+        internal string Spectrum = "";
     }
 
     /// <summary>
@@ -49,10 +50,10 @@ namespace ImporterClassLibrary
         private Dictionary<string, int> counts = new Dictionary<string, int>();
         private List<string> summary = new List<string>();
 
-        internal ImportWriter(CompoundDatabase db, CompoundDatabase.DatabaseUpdateEventHandler refresh, ImportPreferencesManager preferences, ConversionData conversion)
+        internal ImportWriter(CompoundDatabase db, DBUpdater updater, ImportPreferencesManager preferences, ConversionData conversion)
         {
             this.db = db;
-            this.updater = new DBUpdater(db, refresh);
+            this.updater = updater;
             this.preferences = preferences;
             this.mapping = conversion != null && conversion.ConvertConeVoltages ? conversion.InstrumentMapping : null;
         }
@@ -72,10 +73,12 @@ namespace ImporterClassLibrary
         /// Writes the compounds of records and, when importIons is set, their ions, each of the
         /// kind ionType or, when it is null, MRM when it has a product mass and SIR otherwise.
         /// With analysisName, the ions written or kept also make an analysis of that name, with a
-        /// method of that name holding their retention times. Nothing is written, and errors gets
-        /// the reasons, when a record cannot be written or the database refuses the change.
+        /// method of that name holding their retention times; with method and analysis, the
+        /// actions or keys of a method and analysis, they join those. The updater's queue runs
+        /// with them. Nothing is written, and errors gets the reasons, when a record cannot be
+        /// written or the database refuses the change.
         /// </summary>
-        internal bool Write(List<ImportRecord> records, bool importIons, CompoundDatabase.TransMode? ionType, string analysisName, List<string> errors)
+        internal bool Write(List<ImportRecord> records, bool importIons, CompoundDatabase.TransMode? ionType, List<string> errors, string analysisName = null, object method = null, object analysis = null)
         {
             Dictionary<string, int> ionModes = Filled(new IonModeDataset()).Dic.Values.Cast<IonModeDataRow>()
                 .GroupBy(row => row.Name.Trim().ToUpperInvariant()).ToDictionary(group => group.Key, group => group.First().IonModeID);
@@ -126,7 +129,15 @@ namespace ImporterClassLibrary
             }
             if (analysisName != null && analysisIons.Count > 0)
             {
-                WriteAnalysis(analysisName, analysisIons);
+                method = updater.ActionsFactory.CreateMethodInsertAction();
+                ((MethodAction)method).Data["Name"] = analysisName;
+                analysis = updater.ActionsFactory.CreateAnalysisInsertAction();
+                ((AnalysisAction)analysis).Data["Name"] = analysisName;
+                ((AnalysisAction)analysis).Data["MethodID"] = method;
+            }
+            if (analysis != null)
+            {
+                Link(method, analysis, analysisIons);
             }
 
             summary.Clear();
@@ -138,6 +149,10 @@ namespace ImporterClassLibrary
             if (analysisName != null)
             {
                 summary.Add(analysisIons.Count > 0 ? string.Format("Analysis {0} created with {1} ion details.", analysisName, analysisIons.Count) : "No analysis was created, as no ion details were imported.");
+            }
+            else if (analysis != null)
+            {
+                summary.Add(string.Format("The analysis holds {0} ion details.", analysisIons.Count));
             }
             if (!updater.RunActions())
             {
@@ -241,6 +256,7 @@ namespace ImporterClassLibrary
                 insert.Data["CompoundID"] = compoundID;
                 insert.Data["IonModeID"] = ionModeID;
                 insert.Data["Type"] = (int)type;
+                insert.Data["SpectrumID"] = Spectrum(records);
                 for (int slot = 0; slot < records.Count; slot++)
                 {
                     insert.Data["AcquisitionDetails" + (slot + 1)] = InsertAcquisition(type, records[slot]);
@@ -259,6 +275,7 @@ namespace ImporterClassLibrary
                     {
                         DeleteAcquisition(type, acquisition);
                     }
+                    update.Data["SpectrumID"] = Spectrum(records);
                     for (int slot = 0; slot < MaximumAcquisitions; slot++)
                     {
                         update.Data["AcquisitionDetails" + (slot + 1)] = slot < records.Count ? InsertAcquisition(type, records[slot]) : (object)0;
@@ -289,13 +306,8 @@ namespace ImporterClassLibrary
             return sameMode.IonDetailsID;
         }
 
-        private void WriteAnalysis(string name, List<KeyValuePair<object, float>> ions)
+        private void Link(object method, object analysis, List<KeyValuePair<object, float>> ions)
         {
-            MethodAction method = updater.ActionsFactory.CreateMethodInsertAction();
-            method.Data["Name"] = name;
-            AnalysisAction analysis = updater.ActionsFactory.CreateAnalysisInsertAction();
-            analysis.Data["Name"] = name;
-            analysis.Data["MethodID"] = method;
             foreach (KeyValuePair<object, float> ion in ions)
             {
                 CompoundsInAnalysisAction link = updater.ActionsFactory.CreateCompoundsInAnalysisInsertAction();
@@ -306,6 +318,21 @@ namespace ImporterClassLibrary
                 quantitation.Data["IonDetailsID"] = ion.Key;
                 quantitation.Data["RT"] = ion.Value;
             }
+        }
+
+        /// <summary>
+        /// The insert action of the first spectrum of records, or 0 when they have none.
+        /// </summary>
+        private object Spectrum(List<ImportRecord> records)
+        {
+            ImportRecord record = records.FirstOrDefault(r => r.Spectrum.Length > 0);
+            if (record == null)
+            {
+                return 0;
+            }
+            SpectrumAction spectrum = updater.ActionsFactory.CreateSpectrumInsertAction();
+            spectrum.Data["Spectrum"] = record.Spectrum;
+            return spectrum;
         }
 
         private DBAction InsertAcquisition(CompoundDatabase.TransMode type, ImportRecord record)

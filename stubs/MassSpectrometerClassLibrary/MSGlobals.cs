@@ -20,6 +20,17 @@ namespace MassSpectrometerClassLibrary
     }
 
     /// <summary>
+    /// The instrument models, named as the instrument types.
+    /// </summary>
+    public static class MS_Model
+    {
+        /// <summary>
+        /// An instrument of unknown type.
+        /// </summary>
+        public const InstrumentType Unknown = InstrumentType.IT_UNKNOWN;
+    }
+
+    /// <summary>
     /// The lowest and highest value a setting of the instrument takes.
     /// </summary>
     public class Range<T>
@@ -73,7 +84,7 @@ namespace MassSpectrometerClassLibrary
     /// <summary>
     /// The instrument the host is set up for.
     /// </summary>
-    public class Instrument
+    public class MSInstrument
     {
         private InstrumentType instrumentType;
         private InstrumentConfig config = new InstrumentConfig();
@@ -81,7 +92,7 @@ namespace MassSpectrometerClassLibrary
         /// <summary>
         /// Creates an instrument of the given type.
         /// </summary>
-        public Instrument(InstrumentType instrumentType)
+        public MSInstrument(InstrumentType instrumentType)
         {
             this.instrumentType = instrumentType;
         }
@@ -114,12 +125,12 @@ namespace MassSpectrometerClassLibrary
     /// </summary>
     public static class MSGlobals
     {
-        private static Instrument currentInstrument = null;
+        private static MSInstrument currentInstrument = null;
 
         /// <summary>
         /// The instrument named in the host's settings, until another is set.
         /// </summary>
-        public static Instrument CurrentInstrument
+        public static MSInstrument CurrentInstrument
         {
             get
             {
@@ -130,7 +141,7 @@ namespace MassSpectrometerClassLibrary
                 RegistryMgr registry = new RegistryMgr();
                 string name = registry.GetString(registry.GetRegKey(""), "Instrument", InstrumentType.IT_UNKNOWN.ToString());
                 InstrumentType type;
-                return new Instrument(Enum.TryParse(name, out type) ? type : InstrumentType.IT_UNKNOWN);
+                return new MSInstrument(Enum.TryParse(name, out type) ? type : InstrumentType.IT_UNKNOWN);
             }
             set
             {

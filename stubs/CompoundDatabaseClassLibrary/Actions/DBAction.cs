@@ -1,6 +1,7 @@
 // Stand-in for the outside library CompoundDatabaseClassLibrary: the actions that DBUpdater runs
 // against the database. Each inserts, updates or deletes rows of one table with the values in its
-// Data; a value that is another action stands for the key of the row that action wrote.
+// Data; a value that is another action, or that action's Data, stands for the key of the row
+// that action wrote.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,11 @@ namespace CompoundDatabaseClassLibrary.Actions
         /// The key of the row the action wrote, once it has run.
         /// </summary>
         public int Reference { get; internal set; }
+
+        /// <summary>
+        /// The action these are the values of.
+        /// </summary>
+        internal DBAction Owner { get; set; }
 
         /// <summary>
         /// The value given for column, or null when none was given.
@@ -94,6 +100,7 @@ namespace CompoundDatabaseClassLibrary.Actions
             this.table = table;
             this.kind = kind;
             this.data = data;
+            data.Owner = this;
         }
 
         /// <summary>
@@ -123,7 +130,7 @@ namespace CompoundDatabaseClassLibrary.Actions
             Dictionary<string, object> values = new Dictionary<string, object>();
             foreach (KeyValuePair<string, object> value in data.Values)
             {
-                DBAction other = value.Value as DBAction;
+                DBAction other = value.Value is ActionData ? ((ActionData)value.Value).Owner : value.Value as DBAction;
                 if (other != null)
                 {
                     other.Run(db);
