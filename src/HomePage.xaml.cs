@@ -62,6 +62,11 @@ namespace CMDB
             NavigationService.Navigate(new WizardPage(new ImportCompound.ImportStylePage()));
         }
 
+        private void ImportDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new WizardPage(new ImportCompound.ImportDBStylePage(new WizardData.ImportWizardData(true))));
+        }
+
         private void UsePredefinedCompoundsClick(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new WizardPage(new SelectTemplatesPage(false)));

@@ -12,6 +12,7 @@ using CMDB.Controls;
 using WizardData;
 using ImporterClassLibrary;
 using ResourceClassLibrary;
+using UserInterfaceLibrary;
 using CompoundDatabaseClassLibrary;
 
 namespace CMDB.ImportCompound
@@ -195,7 +196,11 @@ namespace CMDB.ImportCompound
 
 		private void BrowseClick(Object sender, RoutedEventArgs e)
 		{
-			String folder = ProjectName;
+			String folder = MassLynxBrowse.BrowseOpenFileDialog(ProjectName, PageTitle, ResourceMgr.GetString("StringMainForm_CompoundDatabaseFilter"));
+			if (folder != null)
+			{
+				ProjectName = folder;
+			}
 
 			// Turning validation on here means a path chosen by browsing is checked at once,
 			// without waiting for a keystroke.
@@ -204,9 +209,8 @@ namespace CMDB.ImportCompound
 
         private bool StartImport(ImportManager mgr)
         {
-			// The importer is created with a null compound database, so everything it needs comes
-			// from the global database and options mode.
-			CompoundDatabase compoundDatabase = null;
+			// The importer reads the database file chosen into the global database.
+			CompoundDatabase compoundDatabase = new CompoundDatabase(ProjectName);
             DatabaseImporter importer = ImportClassFactory.CreateDatabaseImporter(
                 GlobalDatabase.DB, GlobalObjects.OptionsMode, compoundDatabase);
 

@@ -7,6 +7,7 @@ using ResourceClassLibrary;
 using CompoundDatabaseClassLibrary;
 using CMDB.WizardFramework;
 using ImporterClassLibrary;
+using ImporterClassLibrary.Preferences;
 using WizardData;
 
 namespace CMDB.ImportCompound
@@ -77,9 +78,11 @@ namespace CMDB.ImportCompound
 
         private void UpdateClick(Object sender, RoutedEventArgs e)
         {
-            // The new page is created without Data; its property accessors cast Data and will fail
-            // until the container or caller assigns it.
-            ImportDBNamePage page = new ImportDBNamePage();
+            // Existing compounds are updated from the other file; compounds it alone holds are
+            // left out.
+            ImportPreferencesManager.Instance.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_IGNORE;
+            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_UPDATE;
+            ImportDBNamePage page = new ImportDBNamePage() { Data = Data };
 
             // The page reference is never null after new, so only a missing subscriber prevents
             // navigation.
@@ -91,9 +94,10 @@ namespace CMDB.ImportCompound
 
         private void AppendClick(Object sender, RoutedEventArgs e)
         {
-            // Append currently builds the same page as Update, so both buttons lead to identical
-            // behaviour.
-            ImportDBNamePage page = new ImportDBNamePage();
+            // The compounds of the other file are added; those already here are left as they are.
+            ImportPreferencesManager.Instance.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_ADD;
+            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_IGNORE;
+            ImportDBNamePage page = new ImportDBNamePage() { Data = Data };
 
             if (this.GoForwardDelegate != null && page != null)
             {

@@ -46,7 +46,7 @@ namespace CMDB.ImportCompound
         {
             data.Summary = "";
             data.SummaryBuilder.Items.Clear();
-            data.WriteToRegistry();
+            data.WriteFileNamesToRegistry();
             CompoundDatabase db = GlobalDatabase.DB;
             ImportPreferencesManager preferences = ImportPreferencesManager.Instance;
             FileImporter importer;

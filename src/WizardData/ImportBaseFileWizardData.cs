@@ -19,7 +19,7 @@ namespace WizardData
         /// <summary>
         /// Keeps the file for the next time an import runs.
         /// </summary>
-        public override void WriteToRegistry()
+        public override void WriteFileNamesToRegistry()
         {
             WriteFileName("ImportFileName", importFileName);
         }

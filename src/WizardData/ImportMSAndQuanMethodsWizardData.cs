@@ -25,7 +25,7 @@ namespace WizardData
         /// <summary>
         /// Keeps the files for the next time an import runs.
         /// </summary>
-        public override void WriteToRegistry()
+        public override void WriteFileNamesToRegistry()
         {
             WriteFileName("MSMethodFileName", msMethodFileName);
             WriteFileName("QuanMethodFileName", quanMethodFileName);

@@ -1,14 +1,14 @@
 using ConeVoltageConversionClassLibrary;
 using ImporterClassLibrary.Preferences;
-using UtilityClassLibrary;
 
 namespace WizardData
 {
     /// <summary>
     /// Base of the data of the import wizards: the preferences the import is run with, the cone
-    /// voltage conversion chosen, and what the import reports.
+    /// voltage conversion chosen, and what the import reports, with why it failed in
+    /// SummaryBuilder. The import of another database keeps the file's path in ProjectName.
     /// </summary>
-    public class ImportWizardData : WizardData
+    public class ImportWizardData : SelectCompoundsWizardData
     {
         /// <summary>
         /// The registry key of the files chosen last.
@@ -17,7 +17,6 @@ namespace WizardData
 
         private bool importIonDetails;
         private string summary = "";
-        private SummaryBuilder summaryBuilder = new SummaryBuilder();
         private string reportFileName = "";
         private bool showIonDetailsPage = true;
         private ImportPreferencesManager importPrefsMgr = new ImportPreferencesManager();
@@ -39,7 +38,7 @@ namespace WizardData
         /// <summary>
         /// Keeps the files chosen for the next time an import runs; this data keeps none.
         /// </summary>
-        public virtual void WriteToRegistry()
+        public virtual void WriteFileNamesToRegistry()
         {
         }
 
@@ -88,17 +87,6 @@ namespace WizardData
             set
             {
                 summary = value;
-            }
-        }
-
-        /// <summary>
-        /// Why a failed import failed, for the report page.
-        /// </summary>
-        public SummaryBuilder SummaryBuilder
-        {
-            get
-            {
-                return summaryBuilder;
             }
         }
 
