@@ -16,7 +16,6 @@ namespace WizardData
         private const string RegistryKey = @"Software\Velrevel\CompoundDatabase\Import";
 
         private bool importIonDetails;
-        private string summary = "";
         private string reportFileName = "";
         private bool showIonDetailsPage = true;
         private ImportPreferencesManager importPrefsMgr = new ImportPreferencesManager();
@@ -72,21 +71,6 @@ namespace WizardData
             get
             {
                 return importIonDetails;
-            }
-        }
-
-        /// <summary>
-        /// What a successful import did, for the summary page.
-        /// </summary>
-        public string Summary
-        {
-            get
-            {
-                return summary;
-            }
-            set
-            {
-                summary = value;
             }
         }
 

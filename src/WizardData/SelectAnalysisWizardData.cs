@@ -17,8 +17,6 @@ namespace WizardData
         private const string RegistryKey = @"Software\Velrevel\CompoundDatabase\UsePredefinedAnalysis";
 
         private int analysisID = 0;
-        private string baseName = "";
-        private string projectName = "";
         private bool createMethodLC = false;
         private bool createMethodMS = true;
         private bool createMethodQuan = true;
@@ -45,8 +43,8 @@ namespace WizardData
                 if (key != null)
                 {
                     analysisID = Convert.ToInt32(key.GetValue("AnalysisID", analysisID));
-                    baseName = Convert.ToString(key.GetValue("BaseName", baseName));
-                    projectName = Convert.ToString(key.GetValue("ProjectName", projectName));
+                    BaseName = Convert.ToString(key.GetValue("BaseName", BaseName));
+                    ProjectName = Convert.ToString(key.GetValue("ProjectName", ProjectName));
                     createMethodLC = Convert.ToBoolean(key.GetValue("CreateMethodLC", createMethodLC));
                     createMethodMS = Convert.ToBoolean(key.GetValue("CreateMethodMS", createMethodMS));
                     createMethodQuan = Convert.ToBoolean(key.GetValue("CreateMethodQuan", createMethodQuan));
@@ -63,8 +61,8 @@ namespace WizardData
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryKey))
             {
                 key.SetValue("AnalysisID", analysisID);
-                key.SetValue("BaseName", baseName);
-                key.SetValue("ProjectName", projectName);
+                key.SetValue("BaseName", BaseName);
+                key.SetValue("ProjectName", ProjectName);
                 key.SetValue("CreateMethodLC", createMethodLC);
                 key.SetValue("CreateMethodMS", createMethodMS);
                 key.SetValue("CreateMethodQuan", createMethodQuan);
@@ -84,36 +82,6 @@ namespace WizardData
             set
             {
                 analysisID = value;
-            }
-        }
-
-        /// <summary>
-        /// The name of the methods and sample list.
-        /// </summary>
-        public string BaseName
-        {
-            get
-            {
-                return baseName;
-            }
-            set
-            {
-                baseName = value;
-            }
-        }
-
-        /// <summary>
-        /// The project folder the files are written to.
-        /// </summary>
-        public string ProjectName
-        {
-            get
-            {
-                return projectName;
-            }
-            set
-            {
-                projectName = value;
             }
         }
 

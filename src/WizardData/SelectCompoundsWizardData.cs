@@ -11,7 +11,7 @@ namespace WizardData
     /// stored compounds. The analysis name, project and acquisition time last used are kept in
     /// the registry.
     /// </summary>
-    public class SelectCompoundsWizardData : WizardData
+    public class SelectCompoundsWizardData : SelectWizardData
     {
         /// <summary>
         /// The registry key of the choices kept.
@@ -19,8 +19,6 @@ namespace WizardData
         private const string RegistryKey = @"Software\Velrevel\CompoundDatabase\UsePredefinedCompounds";
 
         private List<int> ionDetailsIDs = new List<int>();
-        private string baseName = "";
-        private string projectName = "";
         private string msFileName = "";
         private string sampleListName = "";
         private float runLength = 0.0f;
@@ -38,8 +36,8 @@ namespace WizardData
             {
                 if (key != null)
                 {
-                    baseName = (string)key.GetValue("BaseName", baseName);
-                    projectName = (string)key.GetValue("ProjectName", projectName);
+                    BaseName = (string)key.GetValue("BaseName", BaseName);
+                    ProjectName = (string)key.GetValue("ProjectName", ProjectName);
                     runLength = float.Parse((string)key.GetValue("RunLength", "0"), CultureInfo.InvariantCulture);
                 }
             }
@@ -52,8 +50,8 @@ namespace WizardData
         {
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryKey))
             {
-                key.SetValue("BaseName", baseName);
-                key.SetValue("ProjectName", projectName);
+                key.SetValue("BaseName", BaseName);
+                key.SetValue("ProjectName", ProjectName);
                 key.SetValue("RunLength", runLength.ToString(CultureInfo.InvariantCulture));
             }
         }
@@ -66,36 +64,6 @@ namespace WizardData
             get
             {
                 return ionDetailsIDs;
-            }
-        }
-
-        /// <summary>
-        /// The name of the method and sample list.
-        /// </summary>
-        public string BaseName
-        {
-            get
-            {
-                return baseName;
-            }
-            set
-            {
-                baseName = value;
-            }
-        }
-
-        /// <summary>
-        /// The project folder the files are written to.
-        /// </summary>
-        public string ProjectName
-        {
-            get
-            {
-                return projectName;
-            }
-            set
-            {
-                projectName = value;
             }
         }
 

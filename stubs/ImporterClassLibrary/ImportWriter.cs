@@ -92,14 +92,8 @@ namespace ImporterClassLibrary
             }
 
             counts.Clear();
-            Dictionary<string, CompoundDataRow> compounds = new Dictionary<string, CompoundDataRow>();
-            foreach (CompoundDataRow row in Filled(new CompoundDataset()).Dic.Values)
-            {
-                if (!compounds.ContainsKey(Key(row.Name)))
-                {
-                    compounds[Key(row.Name)] = row;
-                }
-            }
+            Dictionary<string, CompoundDataRow> compounds = Filled(new CompoundDataset()).Dic.Values.Cast<CompoundDataRow>()
+                .GroupBy(row => Key(row.Name)).ToDictionary(group => group.Key, group => group.First());
             mrmRows = Filled(new MRMAcquisitionDetailsDataSet());
             sirRows = Filled(new SIRAcquisitionDetailsDataSet());
             List<IonDetailsDataRow> ions = Filled(new IonDetailsDataSet()).Dic.Values.Cast<IonDetailsDataRow>().ToList();

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CompoundDatabaseClassLibrary;
+using UtilityClassLibrary;
 
 namespace InletClassLibrary
 {
@@ -63,12 +64,7 @@ namespace InletClassLibrary
         {
             foreach (MethodBlobsDataRow blob in methodBlobs.Dic.Values)
             {
-                byte[] bytes = new byte[blob.Blob.Length / 2];
-                for (int i = 0; i < bytes.Length; i++)
-                {
-                    bytes[i] = Convert.ToByte(blob.Blob.Substring(i * 2, 2), 16);
-                }
-                File.WriteAllBytes(FileName(project, baseName, blob), bytes);
+                File.WriteAllBytes(FileName(project, baseName, blob), Hexadecimal.StringToBinary(blob.Blob));
             }
         }
 

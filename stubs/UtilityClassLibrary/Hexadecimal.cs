@@ -1,10 +1,11 @@
-// Stand-in for the outside library UtilityClassLibrary: bytes written as hexadecimal text.
+// Stand-in for the outside library UtilityClassLibrary: bytes written as hexadecimal text, and
+// read back from it.
 using System.Text;
 
 namespace UtilityClassLibrary
 {
     /// <summary>
-    /// Conversion of bytes to hexadecimal text.
+    /// Conversion of bytes to and from hexadecimal text.
     /// </summary>
     public static class Hexadecimal
     {
@@ -19,6 +20,19 @@ namespace UtilityClassLibrary
                 text.Append(value.ToString("X2"));
             }
             return text.ToString();
+        }
+
+        /// <summary>
+        /// The bytes that text, two hexadecimal digits a byte, holds.
+        /// </summary>
+        public static byte[] StringToBinary(string text)
+        {
+            byte[] bytes = new byte[text.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                bytes[i] = System.Convert.ToByte(text.Substring(i * 2, 2), 16);
+            }
+            return bytes;
         }
     }
 }
