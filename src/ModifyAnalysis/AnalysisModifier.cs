@@ -96,6 +96,7 @@ namespace CMDB.ModifyAnalysis
             bool success = false;
             List<int> ionDetailsAdded = new List<int>();
             List<int> ionDetailsRemoved = new List<int>();
+            List<int> ionDetailsChosen = new List<int>();
 
             // The column comes first because the method action stores colRef as its ColumnID. If
             // the column is new, colRef is its insert action, not an ID.
@@ -118,7 +119,8 @@ namespace CMDB.ModifyAnalysis
                         // This must run before the quantitation step. It fills the added and
                         // removed lists, and it strips already-present IDs out of
                         // data.IonDetailsIDs, which the quantitation step then reads as the new
-                        // ions.
+                        // ions; the ions chosen are kept first, as that step also reads their rows.
+                        ionDetailsChosen.AddRange(data.IonDetailsIDs);
                         this.CreateCompoundsInAnalysisModifications(anaRef, ionDetailsAdded, ionDetailsRemoved);
                         success = true;
                     }
@@ -128,7 +130,7 @@ namespace CMDB.ModifyAnalysis
                     // null, but then success stays false and nothing runs.
                     if (data.RetentionTimesUpdated || ionDetailsAdded.Count > 0 || ionDetailsRemoved.Count > 0)
                     {
-                        this.CreateQuantitationDetailsModifications(metRef, ionDetailsRemoved);
+                        this.CreateQuantitationDetailsModifications(metRef, ionDetailsChosen, ionDetailsRemoved);
                     }
                 }
             }
@@ -679,7 +681,7 @@ namespace CMDB.ModifyAnalysis
         /// mode, or copied as inserts onto a new method. Ions in IonDetailsIDs with no existing
         /// settings get fresh defaults.
         /// </summary>
-        private void CreateQuantitationDetailsModifications(object ma, List<int> ionDetailsRemoved)
+        private void CreateQuantitationDetailsModifications(object ma, List<int> ionDetailsChosen, List<int> ionDetailsRemoved)
         {
             if (ma != null)
             {
@@ -692,9 +694,9 @@ namespace CMDB.ModifyAnalysis
                     qids.FillFromDB(GlobalDatabase.DB);
 
                     ds.MethodID = this.data.MethodDetails.MethodID;
-                    // IonDetailsIDs by now holds only ions new to the analysis, because the
-                    // compound step removed the ones already present.
-                    ds.IonDetailIDs = this.data.IonDetailsIDs;//this is a bit odd but we need to get the new ones as well
+                    // The rows of the ions chosen, kept and new, and of those removed, which are
+                    // deleted below.
+                    ds.IonDetailIDs = ionDetailsChosen.Concat(ionDetailsRemoved).ToList();
                     ds.FillFromDB(GlobalDatabase.DB);
 
                     foreach (DataRow thisRow in ds.Dic.Values)

@@ -14,7 +14,7 @@ namespace CMDB.ModifyAnalysis
     /// The method's column: its chemistry, particle size, length and diameter, each chosen from
     /// those stored or typed as a new one, its part number and information.
     /// </summary>
-    public partial class ModifyColumnPage : Page, IWizardPage
+    public partial class ModifyColumnPage : Page, IWizardPage, IWizardPageUpdateButtons
     {
         private WizardData.WizardData data;
 
@@ -105,15 +105,18 @@ namespace CMDB.ModifyAnalysis
         }
 
         /// <summary>
-        /// Every part may be left empty, so Next is always enabled.
+        /// Next is enabled once each of the four parts is chosen or typed; the part number and
+        /// information may be left empty.
         /// </summary>
         public bool EnableForwardButton
         {
-            get { return true; }
+            get { return new[] { chemistry, particle, length, diameter }.All(box => box.Text.Trim().Length > 0); }
         }
 
         /// <summary>
-        /// Puts the column entered into the wizard data and goes on to the compounds.
+        /// Puts the column entered into the wizard data and goes on to the compounds, or, for an
+        /// analysis imported from method files, whose compounds come from its MS method, to the
+        /// ion export mode.
         /// </summary>
         public IWizardPage ForwardPage()
         {
@@ -140,6 +143,10 @@ namespace CMDB.ModifyAnalysis
                 || stored.ChemistryID != column.ChemistryID || stored.ParticleID != column.ParticleID
                 || stored.LengthID != column.LengthID || stored.DiameterID != column.DiameterID
                 || stored.PartNo != column.PartNo || stored.Info != column.Info;
+            if (analysis.ModificationType == ModifyAnalysisWizardData.ModifyType.Import5PartMethod)
+            {
+                return new IonExportModePage(Data);
+            }
             return new SelectCompoundsPage(Data);
         }
 
@@ -151,7 +158,20 @@ namespace CMDB.ModifyAnalysis
             get { return ResourceMgr.GetString("StringCMDBPage_CancelText"); }
         }
 
+        /// <summary>
+        /// Raised when a part changes, so the wizard updates its buttons.
+        /// </summary>
+        public event UpdateButtonsEventHandler UpdateButtonsDelegate;
+
         #endregion
+
+        private void PartChanged(object sender, TextChangedEventArgs e)
+        {
+            if (UpdateButtonsDelegate != null)
+            {
+                UpdateButtonsDelegate(this);
+            }
+        }
 
         /// <summary>
         /// Offers the stored parts in box and selects the one with the key id.

@@ -200,12 +200,13 @@ namespace CompoundDatabaseClassLibrary
         }
 
         /// <summary>
-        /// Keeps the changes made since the last save, and writes the file.
+        /// Writes the file, then keeps the changes made since the last save; when the write fails
+        /// they stay to be discarded.
         /// </summary>
         internal void Save()
         {
-            data.AcceptChanges();
             data.WriteXml(fileName, XmlWriteMode.WriteSchema);
+            data.AcceptChanges();
         }
 
         /// <summary>
