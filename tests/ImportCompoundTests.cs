@@ -91,20 +91,42 @@ namespace CMDB.Tests
         }
 
         [Fact]
-        public void CreatingAnAnalysisFromAListKeepsTheRetentionTimes()
+        public void CreatingAnAnalysisFromAListKeepsTheRetentionTimesOnAColumnOfItsOwn()
         {
             TestDatabase.Create();
-            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.SIR_LC, true, Header, "Caffeine,,,ES+,195.1,,30,,2.5");
+            ImportFileWizardData data = Run(CompoundAndIonImporter.IMPORT_MODE.SIR_LC, true, Header + ",Chemistry,Particle,Length,Diameter", "Caffeine,,,ES+,195.1,,30,,2.5,C18,1.7,50,2.1");
 
             Assert.True(Import(data));
+            Assert.True(Import(Run(CompoundAndIonImporter.IMPORT_MODE.SIR_LC, true, Header + ",Chemistry,Particle,Length,Diameter", "Caffeine,,,ES+,195.1,,30,,2.6,c18,1.7,100,2.1")));
 
-            AnalysesDataRow analysis = Rows<AnalysesDataRow>(new AnalysesDataset()).Single();
+            AnalysesDataRow analysis = Rows<AnalysesDataRow>(new AnalysesDataset()).First();
             Assert.Equal(Path.GetFileNameWithoutExtension(data.ImportFileName), analysis.Name);
-            QuantitationDetailsDataRow quantitation = Rows<QuantitationDetailsDataRow>(new QuantitationDetailsDataSet()).Single();
+            QuantitationDetailsDataRow quantitation = Rows<QuantitationDetailsDataRow>(new QuantitationDetailsDataSet()).First();
             Assert.Equal(analysis.MethodID, quantitation.QuantitationDetails_MethodID);
             Assert.Equal(2.5f, quantitation.QuantitationDetails_RT);
             Assert.Equal(quantitation.QuantitationDetails_IonDetailsID, Rows<CompoundsInAnalysesDataRow>(new CompoundsInAnalysesDataSet(analysis.AnalysisID)).Single().IonDetailsID);
             Assert.Equal(195.1f, Rows<SIRAcquisitionDetailsDataRow>(new SIRAcquisitionDetailsDataSet()).Single().Mass);
+
+            List<MethodsDataRow> methods = Rows<MethodsDataRow>(new MethodsDataset());
+            Assert.All(methods, method => System.Guid.Parse(method.GUID));
+            Assert.NotEqual(methods[0].GUID, methods[1].GUID);
+            List<CompositeColumnDataRow> columns = Rows<CompositeColumnDataRow>(new CompositeColumnDataset(true));
+            CompositeColumnDataRow column = columns.Single(c => c.ColumnID == methods[0].ColumnID);
+            Assert.Equal(new[] { "C18", "1.7", "50", "2.1" }, new[] { column.Chemistry, column.Particle, column.Length, column.Diameter });
+            Assert.Equal(column.ChemistryID, columns[1].ChemistryID);
+            Assert.Single(Rows<ColumnBaseDataRow>(new ColumnChemistryDataset()));
+        }
+
+        [Fact]
+        public void AListWithoutItsColumnMakesNoAnalysisAndWritesNothing()
+        {
+            TestDatabase.Create();
+            CompoundAndIonImporter importer = new CompoundAndIonImporter(GlobalDatabase.DB, CompoundAndIonImporter.IMPORT_MODE.SIR_LC, ImportPreferencesManager.Instance, null, null);
+
+            Assert.False(importer.Import(Write("list.csv", Header + ",Chemistry,Particle,Length", "Caffeine,,,ES+,195.1,,30,,2.5,C18,1.7,50"), true));
+
+            Assert.Equal("No line gives the Diameter of the analysis's column.", importer.Errors.Single());
+            Assert.Empty(Rows<CompoundDataRow>(new CompoundDataset()));
         }
 
         [Fact]

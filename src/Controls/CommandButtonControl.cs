@@ -48,7 +48,7 @@ namespace CMDB.Controls
         /// </summary>
         public string TitleFromID
         {
-            set { title.Text = ResourceMgr.GetString(value) ?? value; }
+            set { title.Text = ResourceMgr.GetString(value); }
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Microsoft.Win32;
 using CMDB.Controls;
 using WizardData;
 using ImporterClassLibrary;
+using ImporterClassLibrary.Preferences;
 using ResourceClassLibrary;
 using UserInterfaceLibrary;
 using CompoundDatabaseClassLibrary;
@@ -214,7 +215,13 @@ namespace CMDB.ImportCompound
             DatabaseImporter importer = ImportClassFactory.CreateDatabaseImporter(
                 GlobalDatabase.DB, GlobalObjects.OptionsMode, compoundDatabase);
 
+            // The wizard's preferences, with the Update or Append choice, hold for this import
+            // alone; those the other imports start from are put back after it.
+            ImportPreferencesManager before = new ImportPreferencesManager();
+            before.CopyFrom(ImportPreferencesManager.Instance);
+            ImportPreferencesManager.Instance.CopyFrom(((ImportWizardData)Data).ImportPrefsMgr);
             bool result = mgr.StartImport(importer);
+            ImportPreferencesManager.Instance.CopyFrom(before);
             // The importer is disposed as soon as the import returns; if StartImport throws,
             // Dispose is not reached.
             importer.Dispose();

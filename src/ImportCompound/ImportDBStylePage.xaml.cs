@@ -79,9 +79,9 @@ namespace CMDB.ImportCompound
         private void UpdateClick(Object sender, RoutedEventArgs e)
         {
             // Existing compounds are updated from the other file; compounds it alone holds are
-            // left out.
-            ImportPreferencesManager.Instance.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_IGNORE;
-            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_UPDATE;
+            // left out. The choice goes into the wizard's preferences, for this import alone.
+            ((ImportWizardData)Data).ImportPrefsMgr.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_IGNORE;
+            ((ImportWizardData)Data).ImportPrefsMgr.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_UPDATE;
             ImportDBNamePage page = new ImportDBNamePage() { Data = Data };
 
             // The page reference is never null after new, so only a missing subscriber prevents
@@ -95,8 +95,8 @@ namespace CMDB.ImportCompound
         private void AppendClick(Object sender, RoutedEventArgs e)
         {
             // The compounds of the other file are added; those already here are left as they are.
-            ImportPreferencesManager.Instance.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_ADD;
-            ImportPreferencesManager.Instance.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_IGNORE;
+            ((ImportWizardData)Data).ImportPrefsMgr.CompoundImportPrefs.NewItemImportMode = ImportPreferences.IMPORT_MODE_NEW_ITEM.IMPORT_MODE_NEW_ADD;
+            ((ImportWizardData)Data).ImportPrefsMgr.CompoundImportPrefs.ExistingItemImportMode = ImportPreferences.IMPORT_MODE_EXISTING_ITEM.IMPORT_MODE_EXISTING_IGNORE;
             ImportDBNamePage page = new ImportDBNamePage() { Data = Data };
 
             if (this.GoForwardDelegate != null && page != null)

@@ -3,7 +3,8 @@
 // are not read: the file is text whose first line names the columns, separated by tabs or, when
 // the first line has no tab, by commas (a field may then be quoted with "). The columns read,
 // in any order and case, are Name, Formula, Mass, CAS, IonMode, ParentMass, ProductMass,
-// ConeVoltage, CollisionEnergy and RT; numbers use a decimal point. Each line is a compound and,
+// ConeVoltage, CollisionEnergy and RT, and for an analysis the parts of its column, Chemistry,
+// Particle, Length and Diameter, each given on one line at least; numbers use a decimal point. Each line is a compound and,
 // when it has a parent mass, one acquisition row of its ion in that ion mode: an MRM transition
 // (parent and product mass, cone voltage, collision energy) or a SIR mass (the parent mass, cone
 // voltage). Lines of the same compound and ion mode make one ion of up to five rows.
@@ -48,7 +49,7 @@ namespace ImporterClassLibrary
             COMPOUND = COMPOUNDS
         }
 
-        private static readonly string[] Columns = { "NAME", "FORMULA", "MASS", "CAS", "IONMODE", "PARENTMASS", "PRODUCTMASS", "CONEVOLTAGE", "COLLISIONENERGY", "RT" };
+        private static readonly string[] Columns = { "NAME", "FORMULA", "MASS", "CAS", "IONMODE", "PARENTMASS", "PRODUCTMASS", "CONEVOLTAGE", "COLLISIONENERGY", "RT", "CHEMISTRY", "PARTICLE", "LENGTH", "DIAMETER" };
 
         private IMPORT_MODE mode;
 
@@ -65,7 +66,7 @@ namespace ImporterClassLibrary
         /// <summary>
         /// Imports the file, with the ions of its lines unless importIons is false or the mode
         /// takes compounds only; in the modes with retention times the ions also make an analysis
-        /// named as the file. Nothing is written when any line is faulty; false then, with the
+        /// named as the file, on the column the lines give. Nothing is written when any line is faulty; false then, with the
         /// faults in Errors.
         /// </summary>
         public bool Import(string fileName, bool importIons)
@@ -130,7 +131,8 @@ namespace ImporterClassLibrary
                     ProductMass = Number(values, "PRODUCTMASS", line + 1),
                     ConeVoltage = Number(values, "CONEVOLTAGE", line + 1),
                     CollisionEnergy = Number(values, "COLLISIONENERGY", line + 1),
-                    RT = Number(values, "RT", line + 1)
+                    RT = Number(values, "RT", line + 1),
+                    Column = ImportRecord.ColumnParts.Select(part => values[part.ToUpperInvariant()]).ToArray()
                 };
                 if (record.Name.Length == 0)
                 {

@@ -20,6 +20,11 @@ namespace ImporterClassLibrary
     /// </summary>
     internal class ImportRecord
     {
+        /// <summary>
+        /// The parts of the column of an analysis made by an import, in the order of Column.
+        /// </summary>
+        internal static readonly string[] ColumnParts = { "Chemistry", "Particle", "Length", "Diameter" };
+
         internal int Line;
         internal string Name = "";
         internal string Formula = "";
@@ -32,6 +37,7 @@ namespace ImporterClassLibrary
         internal float? CollisionEnergy;
         internal float? RT;
         internal string Spectrum = "";
+        internal string[] Column = { "", "", "", "" };
     }
 
     /// <summary>
@@ -73,7 +79,8 @@ namespace ImporterClassLibrary
         /// Writes the compounds of records and, when importIons is set, their ions, each of the
         /// kind ionType or, when it is null, MRM when it has a product mass and SIR otherwise.
         /// With analysisName, the ions written or kept also make an analysis of that name, with a
-        /// method of that name holding their retention times; with method and analysis, the
+        /// method of that name holding their retention times, on a new column of that name whose
+        /// parts the records give, a stored part matched by name; with method and analysis, the
         /// actions or keys of a method and analysis, they join those. The updater's queue runs
         /// with them. Nothing is written, and errors gets the reasons, when a record cannot be
         /// written or the database refuses the change.
@@ -85,6 +92,12 @@ namespace ImporterClassLibrary
             if (importIons)
             {
                 Check(records, ionType, ionModes, errors);
+            }
+            string[] column = ImportRecord.ColumnParts.Select((part, index) => First(records, record => record.Column[index])).ToArray();
+            if (analysisName != null)
+            {
+                errors.AddRange(ImportRecord.ColumnParts.Where((part, index) => column[index].Length == 0)
+                    .Select(part => string.Format("No line gives the {0} of the analysis's column.", part)));
             }
             if (errors.Count > 0)
             {
@@ -123,8 +136,16 @@ namespace ImporterClassLibrary
             }
             if (analysisName != null && analysisIons.Count > 0)
             {
+                ColumnAction columnAction = updater.ActionsFactory.CreateColumnInsertAction();
+                columnAction.Data["Name"] = analysisName;
+                columnAction.Data["ChemistryID"] = ColumnPart(new ColumnChemistryDataset(), updater.ActionsFactory.CreateColumnChemistryInsertAction, column[0]);
+                columnAction.Data["ParticleID"] = ColumnPart(new ColumnParticleDataset(), updater.ActionsFactory.CreateColumnParticleInsertAction, column[1]);
+                columnAction.Data["LengthID"] = ColumnPart(new ColumnLengthDataset(), updater.ActionsFactory.CreateColumnLengthInsertAction, column[2]);
+                columnAction.Data["DiameterID"] = ColumnPart(new ColumnDiameterDataset(), updater.ActionsFactory.CreateColumnDiameterInsertAction, column[3]);
                 method = updater.ActionsFactory.CreateMethodInsertAction();
                 ((MethodAction)method).Data["Name"] = analysisName;
+                ((MethodAction)method).Data["GUID"] = Guid.NewGuid().ToString();
+                ((MethodAction)method).Data["ColumnID"] = columnAction;
                 analysis = updater.ActionsFactory.CreateAnalysisInsertAction();
                 ((AnalysisAction)analysis).Data["Name"] = analysisName;
                 ((AnalysisAction)analysis).Data["MethodID"] = method;
@@ -312,6 +333,22 @@ namespace ImporterClassLibrary
                 quantitation.Data["IonDetailsID"] = ion.Key;
                 quantitation.Data["RT"] = ion.Value;
             }
+        }
+
+        /// <summary>
+        /// The key of the stored column part of parts named name, in any case, or the insert
+        /// action of a new one.
+        /// </summary>
+        private object ColumnPart(Dataset parts, Func<DBAction> insert, string name)
+        {
+            ColumnBaseDataRow stored = Filled(parts).Dic.Values.Cast<ColumnBaseDataRow>().FirstOrDefault(row => Key(row.Name) == Key(name));
+            if (stored != null)
+            {
+                return stored.ID;
+            }
+            DBAction action = insert();
+            action.Data["Name"] = name;
+            return action;
         }
 
         /// <summary>

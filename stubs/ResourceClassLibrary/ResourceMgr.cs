@@ -23,11 +23,12 @@ namespace ResourceClassLibrary
         }
 
         /// <summary>
-        /// Returns the string stored under key, or null when there is none.
+        /// Returns the string stored under key, or key itself when there is none, as callers also
+        /// hand in text to show.
         /// </summary>
         public static string GetString(string key)
         {
-            return stringResourceManager.GetString(key);
+            return stringResourceManager.GetString(key) ?? key;
         }
 
         /// <summary>
