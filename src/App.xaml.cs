@@ -30,9 +30,9 @@ namespace CMDB
         {
             base.OnStartup(e);
 
-            // Shuts the program down when the user cancels the choice of a database.
-            GlobalObjects.ReadOptionsFromRegistry();
-            if (Dispatcher.HasShutdownStarted)
+            // Shuts the program down, with no monitor or main window, when the user cancels the
+            // choice of a database.
+            if (!GlobalObjects.ReadOptionsFromRegistry())
             {
                 return;
             }

@@ -655,15 +655,16 @@ namespace CMDB
         #endregion
         
         /// <summary>
-        /// NewDatabase has already filled from the new file, so this loads it a second time before
-        /// adding test data; the count of 100 is passed straight to CreateTestDatabase.
+        /// NewDatabase has already filled from the new file, so this loads it a second time after
+        /// adding test data, for the datasets to show it; the count of 100 is passed straight to
+        /// CreateTestDatabase.
         /// </summary>
         public static void CreateTestDatabase()
         {
             if (NewDatabase())
             {
-                FillFromDatabase( DBName );
                 DB.CreateTestDatabase( 100 );
+                FillFromDatabase( DBName );
             }
         }
         

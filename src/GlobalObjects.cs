@@ -149,11 +149,11 @@ namespace CMDB
         /// <summary>
         /// Reads the stored program configuration from the registry
         /// </summary>
-        public static void ReadOptionsFromRegistry()
+        public static bool ReadOptionsFromRegistry()
         {
             // Reads every option, using defaults when the key is missing. It then loops until a
-            // database file both exists and is locked to this process. It returns early only after
-            // the application has been told to shut down.
+            // database file both exists and is locked to this process, and returns true. It returns
+            // false early only after the application has been told to shut down.
             registryRead = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regHomeKey);
             // Fallback database path, used when no name is stored or the stored file does not
             // exist.
@@ -215,7 +215,7 @@ namespace CMDB
                         if (dbName == null)
                         {
                             System.Windows.Application.Current.Shutdown();
-                            return;
+                            return false;
                         }
                     }
 
@@ -225,6 +225,7 @@ namespace CMDB
                     GlobalDatabase.FillFromDatabase(GlobalDatabase.DBName);
                 }
             }
+            return true;
         }
 
         /// <summary>

@@ -113,8 +113,8 @@ namespace CMDB
         }
 
         /// <summary>
-        /// Returns IntPtr.Zero if the path cannot be built or the load fails. lastError is set only
-        /// in the load-failure case.
+        /// Returns IntPtr.Zero, with the reason in lastError, if the path cannot be built or the
+        /// load fails.
         /// </summary>
         private static IntPtr LoadLibrary(string dllFileName)
         {
@@ -131,6 +131,10 @@ namespace CMDB
                 {
                     lastError = "Could not load " + sFilePath;
                 }
+            }
+            else
+            {
+                lastError = "Could not load " + dllFileName + ": the setting " + INSTRUMENT_PATH + " is missing";
             }
 
             return hModule;

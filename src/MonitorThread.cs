@@ -73,13 +73,13 @@ namespace CMDB
                 }
                 switch (obj)
                 {
-                    // Only the internal event reaches the callback; the external event, a timeout
-                    // or an unknown index ends the thread without calling it.
+                    // Both events reach the callback; a timeout or an unknown index ends the
+                    // thread without calling it.
                     case 0: //CMDB asked to close
                         //do callback
                         break;
                     case 1: //CmdbPrep asked CMDB to close
-                        return;
+                        break;
                     case (int)WaitHandle.WaitTimeout:
                         return;
                     default:

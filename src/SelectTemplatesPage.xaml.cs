@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CMDB.WizardFramework;
 using System.ComponentModel;
+using System.Globalization;
 using ResourceClassLibrary;
 using CMDB.Controls;
 using System.IO;
@@ -217,6 +218,9 @@ namespace CMDB
                     // Rule re-evaluations call UpdatePage so the forward button follows the
                     // validation state.
                     rule.DependenciesUpdater += new DependentRule.UpdateDependenciesHandler(UpdatePage);
+                    // The binding validates only after an edit, so the path the box starts with
+                    // is checked here, and Next waits for it.
+                    rule.Validate(msTemplate.Text, CultureInfo.CurrentCulture);
                 }
 
             }
@@ -238,6 +242,7 @@ namespace CMDB
                     rule.Owner = quanTemplate;
                     rule.CanBeEmpty = false;
                     rule.DependenciesUpdater += new DependentRule.UpdateDependenciesHandler(UpdatePage);
+                    rule.Validate(quanTemplate.Text, CultureInfo.CurrentCulture);
                 }
             }
         }
