@@ -4,10 +4,11 @@
 // the first line has no tab, by commas (a field may then be quoted with "). The columns read,
 // in any order and case, are Name, Formula, Mass, CAS, IonMode, ParentMass, ProductMass,
 // ConeVoltage, CollisionEnergy and RT, and for an analysis the parts of its column, Chemistry,
-// Particle, Length and Diameter, each given on one line at least; numbers use a decimal point. Each line is a compound and,
-// when it has a parent mass, one acquisition row of its ion in that ion mode: an MRM transition
-// (parent and product mass, cone voltage, collision energy) or a SIR mass (the parent mass, cone
-// voltage). Lines of the same compound and ion mode make one ion of up to five rows.
+// Particle, Length and Diameter, each given on one line at least; numbers use a decimal point.
+// Each line is a compound and, when it has a parent mass, one acquisition row of its ion in that
+// ion mode: an MRM transition (parent and product mass, cone voltage, collision energy) or a SIR
+// mass (the parent mass, cone voltage). Lines of the same compound and ion mode make one ion of up
+// to five rows.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
