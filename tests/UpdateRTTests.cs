@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using CMDB.UpdateRT;
 using CompoundDatabaseClassLibrary;
@@ -59,6 +60,47 @@ namespace CMDB.Tests
             QuantitationDetailsDataSet saved = TestDatabase.Filled(new QuantitationDetailsDataSet(), TestDatabase.Saved());
             Assert.Equal(2.5f, saved[edited.Data.Reference].QuantitationDetails_RT);
             Assert.Equal(3.0f, saved[unchanged.Data.Reference].QuantitationDetails_RT);
+        }
+
+        [Fact]
+        public void MatchingChromatographyCarriesAnRTToMethodsOfTheSameGUIDAndSkipsAnUnreadableOne()
+        {
+            CompoundDatabase db = TestDatabase.Create();
+            DBUpdater updater = new DBUpdater(db, null);
+            MethodAction method = updater.ActionsFactory.CreateMethodInsertAction();
+            method.Data["GUID"] = "same";
+            MethodAction sibling = updater.ActionsFactory.CreateMethodInsertAction();
+            sibling.Data["GUID"] = "same";
+            AnalysisAction analysis = updater.ActionsFactory.CreateAnalysisInsertAction();
+            analysis.Data["MethodID"] = method;
+            QuantitationDetailsAction[] rows = new QuantitationDetailsAction[4];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = updater.ActionsFactory.CreateQuantitationDetailsInsertAction();
+                rows[i].Data["MethodID"] = i < 2 ? method : sibling;
+                rows[i].Data["IonDetailsID"] = i % 2 + 1;
+                rows[i].Data["RT"] = 2.0f;
+            }
+            Assert.True(updater.RunActions());
+            GlobalDatabase.QuanDS = TestDatabase.Filled(new QuantitationDetailsDataSet(), db);
+            GlobalDatabase.Methods = TestDatabase.Filled(new MethodsDataset(), db);
+            typeof(GlobalDatabase).GetField("analyses", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, TestDatabase.Filled(new AnalysesDataset(), db));
+
+            UpdateRTWizard data = new UpdateRTWizard();
+            data.MatchingChromatography = true;
+            data.AnalysisID = analysis.Data.Reference;
+            data.CompoundRTs.Add(new UpdateRTWizard.CompoundRTContext("A", "2.000", rows[0].Data.Reference) { NewRT = "2.500" });
+            data.CompoundRTs.Add(new UpdateRTWizard.CompoundRTContext("B", "2.000", rows[1].Data.Reference) { NewRT = "x" });
+            Assert.True(RTUpdater.DoRTUpdates(data));
+
+            QuantitationDetailsDataSet saved = TestDatabase.Filled(new QuantitationDetailsDataSet(), TestDatabase.Saved());
+            Assert.Equal(new[] { 2.5f, 2.0f, 2.5f, 2.0f }, rows.Select(row => saved[row.Data.Reference].QuantitationDetails_RT));
+            Assert.Equal(new[] { method.Data.Reference, sibling.Data.Reference }, data.MethodsModified);
+
+            data.CompoundRTs.RemoveAll(context => context.NewRT != "x");
+            data.MethodsModified.Clear();
+            Assert.True(RTUpdater.DoRTUpdates(data));
+            Assert.Empty(data.MethodsModified);
         }
 
         [Fact]

@@ -55,8 +55,8 @@ namespace CMDB.ModifyAnalysis
     #endregion
 
     /// <summary>
-    /// Rows whose containers currently exist. LayoutUpdated rebuilds this list, so with
-    /// virtualisation it holds only the realised rows.
+    /// Rows whose containers currently exist. LayoutUpdated rebuilds this list; the list does not
+    /// virtualise, so it holds every row.
     /// </summary>
     private List<ListViewItem> visibleTextBoxes = new List<ListViewItem>();
 
@@ -141,8 +141,8 @@ namespace CMDB.ModifyAnalysis
     }
 
     /// <summary>
-    /// Checks only realised rows, and reads the rule's stored Result instead of re-running
-    /// validation. Off-screen invalid rows are not seen.
+    /// Checks every row, including those scrolled out of view, and reads the rule's stored Result
+    /// instead of re-running validation.
     /// </summary>
     private bool ValidateAllTextboxControls()
     {
@@ -281,7 +281,7 @@ namespace CMDB.ModifyAnalysis
 
       /// <summary>
       /// Tab, Shift+Tab, Up and Down move focus to the New RT box one row up or down. The key is
-      /// always marked handled, so at the first or last row focus stays where it is.
+      /// marked handled only then, so elsewhere it keeps its usual effect.
       /// </summary>
       void compoundsList_PreviewKeyDown(object sender, KeyEventArgs e)
       {
@@ -313,6 +313,7 @@ namespace CMDB.ModifyAnalysis
                                   {
                                       TextBox nextTextBox = T_ColChildren[0] as TextBox;
                                       nextTextBox.Focus();
+                                      e.Handled = true;
                                       break;
                                   }
                               }
@@ -320,13 +321,12 @@ namespace CMDB.ModifyAnalysis
                       }
                   }
               }
-              e.Handled = true;
           }
       }
 
       /// <summary>
-      /// Runs on every layout pass. It rewires each realised row's rule, and += is repeated each
-      /// time, so UpdatePage can end up subscribed many times.
+      /// Runs on every layout pass. It rewires each realised row's rule, removing UpdatePage before
+      /// adding it, so each rule holds it once.
       /// </summary>
       void compoundsList_LayoutUpdated(object sender, EventArgs e)
       {
@@ -352,6 +352,7 @@ namespace CMDB.ModifyAnalysis
                                   CMDB.Controls.MinMaxRule rule = bindingExpression.ParentBinding.ValidationRules[0] as CMDB.Controls.MinMaxRule;
                                   if (rule != null)
                                   {
+                                      rule.DependenciesUpdater -= UpdatePage;
                                       rule.DependenciesUpdater += UpdatePage;
                                       // An empty New RT counts as invalid on this page.
                                       rule.CanBeEmpty = false;

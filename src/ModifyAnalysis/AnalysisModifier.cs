@@ -148,7 +148,7 @@ namespace CMDB.ModifyAnalysis
                         !data.AnalysisSummaryChanged &&
                         !data.AnalysisIonExportModeChanged &&
                         !data.MethodDetailsChanged &&
-                        !data.MethodDetailsChanged &&
+                        !data.BlobChanged &&
                         !data.ColumnDetailsChanged &&
                         !data.RetentionTimesUpdated &&
                         ionDetailsAdded.Count == 0 &&
@@ -361,12 +361,13 @@ namespace CMDB.ModifyAnalysis
         /// <summary>
         /// Deletes the column the method used before, and its chemistry, particle, diameter and
         /// length entries, when the edit leaves them unused. This applies only to an existing
-        /// method whose column or method details changed.
+        /// method changed in place (Reuse) whose column or method details changed; any other mode
+        /// inserts a new method and the existing one keeps its column.
         /// </summary>
         private void RemoveOrphanedColumns(object colRef)
         {
             //Check if an existing column that has been used is no longer used
-            if (data.MethodDetails.MethodID > 0)
+            if (data.MethodDetails.MethodID > 0 && this.data.ModificationType == ModifyAnalysisWizardData.ModifyType.Reuse)
             {
                 if (data.ColumnDetailsChanged || data.MethodDetailsChanged)
                 {
@@ -594,7 +595,9 @@ namespace CMDB.ModifyAnalysis
                 if (data.BlobChanged)
                 {
                     methodAction.Data["Summary"] = data.MethodDetails.Summary;
-                    if (data.BlobsDS != null && data.BlobsDS.Dic.Count > 0)
+                    // Only a method updated in place loses its stored files; a new method leaves
+                    // those of the method it was made from.
+                    if (this.data.ModificationType == ModifyAnalysisWizardData.ModifyType.Reuse && data.BlobsDS != null && data.BlobsDS.Dic.Count > 0)
                     {
                         foreach (DataRow thisRow in data.BlobsDS.Dic.Values)
                         {
@@ -633,6 +636,7 @@ namespace CMDB.ModifyAnalysis
                                     // The whole file is read into memory and stored as hexadecimal
                                     // text. The cast limits a single file to int.MaxValue bytes.
                                     byte[] methodBlob = methodBlobReader.ReadBytes((int)methodBlobStream.Length);
+                                    methodBlobReader.Close();
                                     string methodBlobString = Hexadecimal.BinaryToString(methodBlob);
 
                                     MethodBlobAction methodBlobAction = this.updater.ActionsFactory.CreateMethodBlobInsertAction();

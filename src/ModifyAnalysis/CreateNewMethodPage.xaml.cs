@@ -446,11 +446,11 @@ namespace CMDB.ModifyAnalysis
 				foreach (DataRow dataRow in GlobalDatabase.Methods.Dic.Values)
 				{
 					MethodsDataRow method = dataRow as MethodsDataRow;
-					names.Add(method.Name);
+					names.Add(method.Name.ToLower());
 				}
 
-				// If a non numeric character was found... e.g. Method3 -> Method
-				if (lastNonNumericChar >= 0)
+				// If a non numeric character was found in a name already taken... e.g. Method3 -> Method
+				if (lastNonNumericChar >= 0 && names.Contains(name.ToLower()))
 				{
 					string newMethodName = "";
 				
@@ -494,9 +494,9 @@ namespace CMDB.ModifyAnalysis
 			uint i = 1;
 			string baseName = methodBaseName + Convert.ToString(i);
 
-			// names comes straight from the database and this check is case-sensitive, unlike the
-			// duplicate check in CanGoForward.
-			while (methodNames.Contains(baseName))
+			// names holds the database's names in lower case, so this check ignores case as the
+			// duplicate check in CanGoForward does.
+			while (methodNames.Contains(baseName.ToLower()))
 			{
 				baseName = methodBaseName + Convert.ToString(i++);
 			}
@@ -557,12 +557,12 @@ namespace CMDB.ModifyAnalysis
 			if ((Data as ModifyAnalysisWizardData).BlobsDS.Dic.Count > 0)
 			{
 				StringBuilder builder = new StringBuilder();
-				string format = (Data as ModifyAnalysisWizardData).MethodDetails.Name + ".{0}, ";
+				string format = "{0}.{1}, ";
 				MethodBlobsDataRow blob = null;
 				foreach (DataRow dataRow in (Data as ModifyAnalysisWizardData).BlobsDS.Dic.Values)
 				{
 					blob = dataRow as MethodBlobsDataRow;
-					builder.AppendFormat(format, blob.Extension);
+					builder.AppendFormat(format, (Data as ModifyAnalysisWizardData).MethodDetails.Name, blob.Extension);
 				}
 				string blobPath = "Stored " + builder.ToString();
 				// Each entry ends with ", ", so the last two characters are dropped: two blobs
@@ -789,9 +789,9 @@ namespace CMDB.ModifyAnalysis
 				bool configured = InletConfigured();
 				page.pathLabel.RequiredField = configured;
 
-				// Allow the method file to be specified if an inlet has been configured and
-				// a method file has been browsed for
-				methodPath.IsEnabled = (configured && edited);
+				// Allow the method file to be specified if an inlet has been configured, unless
+				// the method's stored files lock it and no method file has been browsed for
+				methodPath.IsEnabled = (configured && (edited || (Data as ModifyAnalysisWizardData).MethodDetails.MethodID <= 0 || (Data as ModifyAnalysisWizardData).BlobsDS.Dic.Count == 0));
 
 				// Start timer again
 				timer.Start();

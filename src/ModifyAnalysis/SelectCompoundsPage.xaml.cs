@@ -95,7 +95,8 @@ namespace CMDB.ModifyAnalysis
         protected void OnLoaded(object sender, RoutedEventArgs args)
         {
             // Selected compounds become the exception list, so they are hidden from the available
-            // list. PreNavigate passes null to lift this when leaving the page.
+            // list. PreNavigate passes null to lift this, and removes the handlers below, when
+            // leaving the page.
             GlobalDatabase.AggregateCompounds.SetExceptionsList<CompoundsAggregateDataRow>(selectedCompounds);
 
             GlobalDatabase.AggregateCompounds.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(AggregateCompounds_CollectionChanged);
@@ -470,9 +471,13 @@ namespace CMDB.ModifyAnalysis
 
         public void PreNavigate()
         {
-            // clear any exceptions and filters applied to the aggregate dataset
+            // clear any exceptions and filters applied to the aggregate dataset, and the handlers
+            // OnLoaded adds again when the page is shown again
             GlobalDatabase.AggregateCompounds.ClearFilters();
             GlobalDatabase.AggregateCompounds.SetExceptionsList<CompoundsAggregateDataRow>(null);
+            GlobalDatabase.AggregateCompounds.CollectionChanged -= AggregateCompounds_CollectionChanged;
+            selectedCompounds.CollectionChanged -= selectedCompounds_CollectionChanged;
+            compoundsChooser.availableListView.SelectionChanged -= availableListView_SelectionChanged;
         }
 
         #region IWizardPage Members

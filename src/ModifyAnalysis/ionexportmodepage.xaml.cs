@@ -92,15 +92,12 @@ namespace CMDB.ModifyAnalysis
         }
 
         /// <summary>
-        /// AnalysisIonExportModeChanged is only ever set to true here, never cleared, so switching
-        /// back to the original mode after an earlier Next leaves it set.
+        /// AnalysisIonExportModeChanged is set again at each Next, so switching back to the
+        /// original mode after an earlier Next clears it.
         /// </summary>
         public IWizardPage ForwardPage()
         {
-            if (originalAnalysisIonExportMode != AnalysisIonExportMode)
-            {
-                AnalysisIonExportModeChanged = true;
-            }
+            AnalysisIonExportModeChanged = originalAnalysisIonExportMode != AnalysisIonExportMode;
 
             return new NameAnalysisPage(Data);
         }
@@ -162,11 +159,10 @@ namespace CMDB.ModifyAnalysis
             {
                 foreach (AnalysesDataRow row in info.SelectedAnalysesDS.Dic.Values)
                 {
-                    // AllIons doubles as the "nothing found yet" marker, so an AllIons row never
-                    // counts as a conflict and the next non-AllIons row replaces it. Example: rows
-                    // AllIons, MainIon, MainIon give MainIon as shared; rows MainIon,
+                    // The first row gives the mode and each later row must match it. Example: rows
+                    // MainIon, MainIon give MainIon as shared; rows AllIons, MainIon or MainIon,
                     // MainIonPlusFirst stop with no shared mode.
-                    if (tempIonExportMode == IonExportMode.AllIons)
+                    if (!hasSameIonExportMode)
                     {
                         tempIonExportMode = row.IonExportMode;
                         hasSameIonExportMode = true;

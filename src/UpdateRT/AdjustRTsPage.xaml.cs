@@ -193,8 +193,8 @@ namespace CMDB.UpdateRT
 		{
 			bool bIsValid = true;
 
-			// Only containers that LayoutUpdated cached are checked. Rows with no generated
-			// container have no text box to validate.
+			// The containers that LayoutUpdated cached are checked; the list does not virtualise,
+			// so every row has one, including those scrolled out of view.
 			foreach (ListViewItem item in visibleTextBoxes)
 			{
 				List<DependencyObject> cols = FindAllInVisualTree<TextBox>(item);
@@ -697,8 +697,7 @@ namespace CMDB.UpdateRT
 			try
 			{
 				// A blank or non-numeric DeltaT throws FormatException. When that happens the
-				// context keeps its current membership in changedContexts, but the buttons are
-				// still refreshed.
+				// context no longer counts as changed, and the buttons are still refreshed.
 				float fDiff = float.Parse(ctx.DeltaT);
 				if (fDiff != 0)
 				{
@@ -719,6 +718,7 @@ namespace CMDB.UpdateRT
 			}
 			catch (FormatException)
 			{
+				changedContexts.Remove(ctx);
 			}
 			
 			NotifyPropertyChanged("RTUpdated");

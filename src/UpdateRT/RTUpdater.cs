@@ -46,8 +46,8 @@ namespace CMDB.UpdateRT
                 Dictionary<int, string> ionDetailIdToCompoundMap = new Dictionary<int, string>();
                 List<int> usedQuanIds = new List<int>();
 
-                // Only the first valid entry per ion detail is kept. An unparsable RT still adds
-                // the ion detail ID to the data set filter, but no map entry is made for it.
+                // Only the first valid entry per ion detail is kept. An unparsable RT adds neither
+                // the ion detail ID to the data set filter nor a map entry.
                 foreach (UpdateRTWizard.CompoundRTContext ctx in data.CompoundRTs)
                 {
                     if (ctx.NewRT != null && ctx.NewRT.Length > 0)
@@ -61,11 +61,11 @@ namespace CMDB.UpdateRT
                         // detail would make Add throw; this check keeps the first one.
                         if (!ds.IonDetailIDs.Contains(quanRow.QuantitationDetails_IonDetailsID))
                         {
-                            ds.IonDetailIDs.Add(quanRow.QuantitationDetails_IonDetailsID);
                             try
                             {
                                 ionDetailIdToNewRTMap.Add(quanRow.QuantitationDetails_IonDetailsID, Single.Parse(ctx.NewRT));
                                 ionDetailIdToCompoundMap.Add(quanRow.QuantitationDetails_IonDetailsID, ctx.CompoundName);
+                                ds.IonDetailIDs.Add(quanRow.QuantitationDetails_IonDetailsID);
                             }
                             catch (FormatException)
                             {
@@ -76,8 +76,11 @@ namespace CMDB.UpdateRT
                 }
 
                 // The fill is limited to the ion detail IDs collected above, so every row returned
-                // belongs to a compound the user gave a new RT.
-                ds.FillFromDB(db);
+                // belongs to a compound the user gave a new RT; with none, nothing is read.
+                if (ds.IonDetailIDs.Count > 0)
+                {
+                    ds.FillFromDB(db);
+                }
                 foreach (DataRow mds in ds.Dic.Values)
                 {
                     bool match = false;
@@ -114,8 +117,6 @@ namespace CMDB.UpdateRT
                         }
                         QuantitationDetailsAction action = updater.ActionsFactory.CreateQuantitationDetailsUpdateAction();
                         action.Data["QuantitationDetailsID"] = quanRow.QuantitationDetails_ID;
-                        // This indexer throws KeyNotFoundException if the ion detail's RT failed
-                        // to parse, because that ion detail is in the filter but has no map entry.
                         action.Data["RT"] = ionDetailIdToNewRTMap[quanRow.QuantitationDetails_IonDetailsID];
                     }
                 }

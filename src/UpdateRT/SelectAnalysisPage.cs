@@ -55,8 +55,8 @@ namespace CMDB.UpdateRT
 				int analysisID = ( this.Data as WizardData.UpdateRTWizard ).AnalysisID;
 				if ( analysisID > 0 )
 				{
-					// The saved analysis ID is used as an index into Rows, so it must match a
-					// valid row position; zero or less leaves the list unselected.
+					// Rows is keyed by analysis ID, so the saved analysis is found wherever it is
+					// listed; zero or less leaves the list unselected.
 					this.AnalysisList.SelectedItem = ( ( AggregateDataset )GlobalDatabase.AggregateAnalysis ).Rows[analysisID];
 				}
 			}

@@ -338,6 +338,9 @@ namespace CMDB.UpdateRT
 			}
 			catch ( Exception ex )
 			{
+				// A failure part way leaves no compounds, so the wizard does not go on with
+				// some of them.
+				wiz.QuanCompoundRTs.Clear();
 				UtilityClassLibrary.Logger.LOGGER.HandleException( ex );
 			}
 

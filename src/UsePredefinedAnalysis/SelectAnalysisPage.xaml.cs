@@ -140,8 +140,8 @@ namespace CMDB.UsePredefinedAnalysis
                 // An ID of zero or less means no earlier choice, so nothing is preselected.
                 if (selectedAnalysis > 0)
                 {
-                    // The stored AnalysisID is used directly as a row index, so this only restores
-                    // the right row while IDs and row positions match.
+                    // Rows is keyed by analysis ID, so the stored AnalysisID finds its own row
+                    // wherever it is listed.
                     AnalysisList.SelectedItem = GlobalDatabase.AggregateAnalysis.Rows[selectedAnalysis];
                 }
             }
