@@ -132,20 +132,31 @@ namespace CMDB
 
         private bool LoadFile()
         {
-            // A missing file returns false and leaves the text and title as they were, which
-            // includes the empty name from the parameterless constructor.
+            // A missing or unreadable file returns false and leaves the text and title as they
+            // were, which includes the empty name from the parameterless constructor.
             if (!File.Exists(FileName))
             {
                 return false;
             }
 
-            // StreamReader detects a byte order mark and otherwise reads the file as UTF-8.
-            using (StreamReader sr = new StreamReader(FileName))
+            try
             {
-                txtEntry.Text = sr.ReadToEnd();
-                // The window title shows the file name without its extension, followed by the
-                // fixed viewer title, for example "results - Quanpedia Text File Viewer".
-                this.Title = string.Format("{0} - {1}", System.IO.Path.GetFileNameWithoutExtension(FileName), title);
+                // StreamReader detects a byte order mark and otherwise reads the file as UTF-8.
+                using (StreamReader sr = new StreamReader(FileName))
+                {
+                    txtEntry.Text = sr.ReadToEnd();
+                    // The window title shows the file name without its extension, followed by the
+                    // fixed viewer title, for example "results - Quanpedia Text File Viewer".
+                    this.Title = string.Format("{0} - {1}", System.IO.Path.GetFileNameWithoutExtension(FileName), title);
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
             }
 
             return true;

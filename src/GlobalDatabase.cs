@@ -113,10 +113,12 @@ namespace CMDB
                     }
 
                     // Releases the lock on the previous database only once the new file has been
-                    // locked to this user; if that fails, nothing is loaded and both locks may now
-                    // be held.
+                    // locked to this user; if that fails, nothing is loaded and the new file is
+                    // released again.
                     if (!lockFile.UnLockThisFileFromMe(DBName))
                     {
+                        lockFile.UnLockThisFileFromMe(file);
+                        lockFile.FileName = DBName;
                         string message = "Cannot Unlock Database {0} is in use by {1}";
                         MessageWindow.ShowError(MessageWindow.MWType.MT_OK, "Cannot Load Database", String.Format(message, Path.GetFileName(DBName), lockFile.FileContents));
                         return;
@@ -164,6 +166,11 @@ namespace CMDB
             catch( Exception e )
             {
                 Logger.LOGGER.HandleException(e);
+                // The chosen file is released, and the database DBName still names is locked and
+                // read again, so the program goes on with it.
+                lockFile.UnLockThisFileFromMe(data as string);
+                lockFile.LockThisFileToMe(DBName);
+                FillFromDatabase(DBName);
             }
             finally
             {

@@ -185,6 +185,7 @@ namespace CMDB
                 ShowLastFileSelection = Convert.ToBoolean(registryRead.GetValue(REGISTRY_KEY_SHOWLASTFILESELECTION, "false"));
                 StartInAdvancedMode = Convert.ToBoolean(registryRead.GetValue(REGISTRY_KEY_START_IN_ADVANCED_MODE, "false"));
                 EnhancedButtonMode = Convert.ToBoolean(registryRead.GetValue(REGISTRY_KEY_ENHANCED_BUTTON_MODE, "false"));
+                registryRead.Close();
                 registryRead = null;
             }
 

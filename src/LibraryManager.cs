@@ -125,8 +125,8 @@ namespace CMDB
             status = GetInstrumentPath(dllFileName, out sFilePath);
             if (status)
             {
-                // The ANSI entry point is used, so the path is marshalled to the system code page.
-                hModule = LoadLibraryA(sFilePath);
+                // The wide entry point is used, so a path outside the system code page loads too.
+                hModule = LoadLibraryW(sFilePath);
                 if (hModule == IntPtr.Zero)
                 {
                     lastError = "Could not load " + sFilePath;

@@ -56,8 +56,8 @@ namespace CMDB
         /// </summary>
         public MessageWindow.MWResult Result
         {
-          // Set only by ButtonClick; it stays at its default, MW_OK, if the window closes without
-          // a recognised button.
+          // Set by ButtonClick; ConfigureLayout first sets it to the dialog's Cancel or No (OK
+          // for an OK dialog), which it keeps if the window is closed without a button.
           get { return result; }
         }
         #endregion
@@ -294,8 +294,8 @@ namespace CMDB
         private void Storyboard_Completed(object sender, EventArgs e)
         {
             // Runs after the fade-out started by any button click. DialogResult can only be set
-            // while the modal window is up; setting it closes the window.
-            if (IsActive)
+            // while the modal window is up, active or not; setting it closes the window.
+            if (IsVisible)
                 DialogResult = true;
         }
 
@@ -318,6 +318,7 @@ namespace CMDB
 
                 // ok dialog
                 case MessageWindow.MWType.MT_OK:
+                    result = MWResult.MW_OK;
                     button1.Visibility = Visibility.Visible;
                     button1.Content = buttons[(int)MessageWindow.MWResult.MW_OK].Label;
                     // A single OK button sits in the middle of the three equal columns.
@@ -328,6 +329,7 @@ namespace CMDB
 
                 // ok, cancel dialog
                 case MessageWindow.MWType.MT_OKCANCEL:
+                    result = MWResult.MW_CANCEL;
                     button1.Visibility = Visibility.Visible;
                     button1.Content = buttons[(int)MessageWindow.MWResult.MW_OK].Label;
                     Grid.SetColumn(button1, (int)buttonsGrid.Resources["leftColumn"]);
@@ -341,6 +343,7 @@ namespace CMDB
 
                 // yes, no dialog
                 case MessageWindow.MWType.MT_YESNO:
+                    result = MWResult.MW_NO;
                     button1.Visibility = Visibility.Visible;
                     button1.Content = buttons[(int)MessageWindow.MWResult.MW_YES].Label;
                     Grid.SetColumn(button1, (int)buttonsGrid.Resources["leftColumn"]);
@@ -352,6 +355,7 @@ namespace CMDB
                 
                 // yes, no, cancel dialog
                 case MessageWindow.MWType.MT_YESNOCANCEL:
+                    result = MWResult.MW_CANCEL;
                     button1.Visibility = Visibility.Visible;
                     button1.Content = buttons[(int)MessageWindow.MWResult.MW_YES].Label;
                     Grid.SetColumn(button1, (int)buttonsGrid.Resources["leftColumn"]);

@@ -73,11 +73,10 @@ namespace CMDB
                 }
                 switch (obj)
                 {
-                    // Both events reach the callback; a timeout or an unknown index ends the
-                    // thread without calling it.
+                    // Only the external event reaches the callback; the internal event, set by
+                    // StopMonitoring, a timeout or an unknown index ends the thread without calling it.
                     case 0: //CMDB asked to close
-                        //do callback
-                        break;
+                        return;
                     case 1: //CmdbPrep asked CMDB to close
                         break;
                     case (int)WaitHandle.WaitTimeout:
@@ -95,7 +94,7 @@ namespace CMDB
         /// <summary>
         /// Starts the monitoring thread.
         /// </summary>
-        /// <param name="d">This delegate is invoked when one of the events is signalled.</param>
+        /// <param name="d">This delegate is invoked when the external stop event is signalled.</param>
         public void StartMonitoring(MonitorThreadCallback d)
         {
             callBack = d;

@@ -283,6 +283,9 @@ namespace CMDB.WizardFramework
                     // exists; otherwise a new wizard page is built from the factory.
                     if (useForwardNavigation && this.NavigationService.CanGoForward)
                     {
+                        // This page's Navigating handler refuses forward navigation, so it is
+                        // taken off first; Loaded adds it again when the page is shown again.
+                        this.NavigationService.Navigating -= cancelEventHandler;
                         NavigationService.GoForward();
                     }
                     else
