@@ -48,8 +48,8 @@ namespace CMDB.ConvertConeVoltages
 		}
 
 		/// <summary>
-		/// Empty until the background update finishes; a read taken straight after StartProcess
-		/// returns may still see the empty string.
+		/// Set when the background update finishes, which StartProcess waits for behind the busy
+		/// indicator; it stays empty when the update fails.
 		/// </summary>
 		public string Summary
 		{
@@ -72,8 +72,8 @@ namespace CMDB.ConvertConeVoltages
         #region Public methods
         public void StartProcess()
         {
-            // The update runs on its own thread and StartProcess returns at once, without waiting
-            // for the database write or the log file.
+            // The update runs on its own thread; StartProcess returns when the worker hides the
+            // busy indicator, after the database write and the log file.
             System.Threading.Thread t = new System.Threading.Thread(UpdateConeVoltages);
             t.Start();
             // The worker's finally block hides the busy indicator, so it is shown only after the
@@ -94,8 +94,8 @@ namespace CMDB.ConvertConeVoltages
         /// </summary>
         private void UpdateConeVoltages(object sender)
         {
-            // There is no catch here, so a failure on this thread is not seen by the caller's
-            // try/catch; the finally block still hides the busy indicator.
+            // A failure on this thread is not seen by the caller's try/catch, so it is shown
+            // here; the finally block still hides the busy indicator.
             try
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -142,6 +142,12 @@ namespace CMDB.ConvertConeVoltages
                 summary = sb.ToString();
                 sb = null;
                 Reporter.ProgressUpdater(100);
+            }
+            catch (Exception exp)
+            {
+                MessageWindow.ShowError(MessageWindow.MWType.MT_OK,
+                    ResourceClassLibrary.ResourceMgr.GetString("Caption_ConeVoltageConversionError"),
+                    ConeVoltageConversionClassLibrary.Common.GetMessage(exp));
             }
             finally
             {

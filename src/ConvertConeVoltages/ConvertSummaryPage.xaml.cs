@@ -94,8 +94,8 @@ namespace CMDB.ConvertConeVoltages
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             UtilityClassLibrary.SummaryBuilder builder = new UtilityClassLibrary.SummaryBuilder();
-            // ConversionSummary can be an empty string if the background conversion has not
-            // finished when the page is built.
+            // ConversionSummary is an empty string if the background conversion failed, as the
+            // error it showed says.
             builder.AddItem((Data as WizardData.ConversionSummaryWizardData).ConversionSummary);
             convertSummary.SetSummary(builder);
         }

@@ -137,10 +137,10 @@ namespace CMDB.ConvertConeVoltages
             {
                 ConversionAnalysisData<ConeVoltageConversionItem> analysisData = (data as WizardData.PreConversionWizardData).ConversionAnalysisData;
                 WizardData.ConversionSummaryWizardData wizardData = ConvertValues(analysisData);
-                // ConvertValues returns null after an error, and that null is passed on to the
-                // summary page; forward is still set to true.
+                // ConvertValues returns null after an error, which it has shown, and the wizard then
+                // stays on this page.
                 summaryPage = new ConvertSummaryPage(wizardData);
-                forward = true;
+                forward = wizardData != null;
             }
             return forward;
         }
@@ -160,8 +160,8 @@ namespace CMDB.ConvertConeVoltages
             try
             {
                 ConeVoltageConverter converter = new ConeVoltageConverter(converterWizardData);
-                // StartProcess only starts the worker thread, so this catch only sees failures in
-                // setup. Summary is read right away and may still be empty.
+                // The worker shows its own failures, so this catch only sees failures in setup.
+                // StartProcess waits behind the busy indicator until the worker is done.
                 converter.StartProcess();
                 WizardData.ConversionSummaryWizardData wizardData = new WizardData.ConversionSummaryWizardData();
                 wizardData.ConversionSummary = converter.Summary;

@@ -93,7 +93,7 @@ namespace CMDB.Delete
             //load analysis data
             GlobalDatabase.AggregateAnalysis.CollectionChanged += new NotifyCollectionChangedEventHandler(AggregateAnalysis_CollectionChanged);
             // Loaded can fire more than once for the same page, and each time it adds these
-            // handlers again; nothing here removes them.
+            // handlers again; PreNavigate removes them when the page is left.
             selectedAnalyses.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(selectedAnalyses_CollectionChanged);
 
             //load selected list            
@@ -313,6 +313,9 @@ namespace CMDB.Delete
             GlobalDatabase.AggregateAnalysis.ClearFilters();
             // Passing null removes this page's selection as the exclusion list.
             GlobalDatabase.AggregateAnalysis.SetExceptionsList<AnalysisAggregateDataRow>(null);
+            GlobalDatabase.AggregateAnalysis.CollectionChanged -= AggregateAnalysis_CollectionChanged;
+            selectedAnalyses.CollectionChanged -= selectedAnalyses_CollectionChanged;
+            analysesChooser.availableListView.SelectionChanged -= availableListView_SelectionChanged;
         }
         #endregion
 

@@ -97,7 +97,8 @@ namespace CMDB.Delete
             //load selected list
             selectedCompounds.CollectionChanged += new NotifyCollectionChangedEventHandler(selectedCompound_CollectionChanged);
 
-            // Like the other handlers, this one is added again each time Loaded fires.
+            // Like the other handlers, this one is added again each time Loaded fires, once
+            // PreNavigate has removed them on leaving the page.
             compoundsChooser.availableListView.SelectionChanged += new SelectionChangedEventHandler(availableListView_SelectionChanged);
 
             //clear filter in filter controls
@@ -295,6 +296,9 @@ namespace CMDB.Delete
             // exclusions.
             GlobalDatabase.AggregateCompound.ClearFilters();
             GlobalDatabase.AggregateCompound.SetExceptionsList<CompoundAggregateDataRow>(null);
+            GlobalDatabase.AggregateCompound.CollectionChanged -= AggregateCompound_CollectionChanged;
+            selectedCompounds.CollectionChanged -= selectedCompound_CollectionChanged;
+            compoundsChooser.availableListView.SelectionChanged -= availableListView_SelectionChanged;
         }
 
 

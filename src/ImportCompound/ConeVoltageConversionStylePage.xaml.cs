@@ -132,7 +132,9 @@ namespace CMDB.ImportCompound
 
         private void LoadImportSelections()
         {
-            convertConeVoltagesCheckBox.IsChecked = ImportPrefsMgr.ConeVoltageConversionImportPrefs.ConvertConeVoltages;
+            // A check box that ValidateConversionConfig switched off, for want of mappings,
+            // stays off.
+            convertConeVoltagesCheckBox.IsChecked = convertConeVoltagesCheckBox.IsEnabled && ImportPrefsMgr.ConeVoltageConversionImportPrefs.ConvertConeVoltages;
 
             string instrumentMappingName = ImportPrefsMgr.ConeVoltageConversionImportPrefs.InstrumentMappingName.Trim();
 

@@ -220,11 +220,17 @@ namespace CMDB.ImportCompound
             ImportPreferencesManager before = new ImportPreferencesManager();
             before.CopyFrom(ImportPreferencesManager.Instance);
             ImportPreferencesManager.Instance.CopyFrom(((ImportWizardData)Data).ImportPrefsMgr);
-            bool result = mgr.StartImport(importer);
-            ImportPreferencesManager.Instance.CopyFrom(before);
-            // The importer is disposed as soon as the import returns; if StartImport throws,
-            // Dispose is not reached.
-            importer.Dispose();
+            bool result;
+            try
+            {
+                result = mgr.StartImport(importer);
+            }
+            finally
+            {
+                ImportPreferencesManager.Instance.CopyFrom(before);
+                // The importer is disposed as soon as the import returns, or throws.
+                importer.Dispose();
+            }
 
             return result;
         }

@@ -88,12 +88,18 @@ namespace CMDB.ImportCompound
 			buttonImportCompoundOnlyFromSpreadSheetOrList.Visibility = Visibility.Visible;
 
             // Routes that read instrument method files need a known instrument model, so they are
-            // disabled when the type is Unknown.
+            // disabled when the type is Unknown, and enabled again once it is known.
             if (MSGlobals.CurrentInstrument.InstrumentType == MS_Model.Unknown)
             {
                 buttonCreateAnalysisFromMatchedMethodFiles.IsEnabled = false;
                 buttonImportTraceFromMSMethodFiles.IsEnabled = false;
                 buttonImportTraceFromQuanOptimiseDirectory.IsEnabled = false; 
+            }
+            else
+            {
+                buttonCreateAnalysisFromMatchedMethodFiles.IsEnabled = true;
+                buttonImportTraceFromMSMethodFiles.IsEnabled = true;
+                buttonImportTraceFromQuanOptimiseDirectory.IsEnabled = true;
             }
         }
 

@@ -1065,14 +1065,14 @@ namespace CMDB.ModifyCompound
                     foreach (CompoundDatabaseClassLibrary.DataRow dr in GlobalDatabase.Groups.Dic.Values)
                     {
                         CompoundDatabaseClassLibrary.GroupDataRow groupRow = (CompoundDatabaseClassLibrary.GroupDataRow)dr;
-                        // Group names match case-insensitively against the database, while the
-                        // duplicate check below is case-sensitive on the typed text, so "Drugs"
-                        // and "drugs" typed together can each add the same database row.
+                        // Group names match case-insensitively against the database, and so
+                        // does the duplicate check on the typed text, so "Drugs" and "drugs"
+                        // typed together add the database row once.
                         if (groupRow.Name.ToLower() == groupString.ToLower())
                         {
-                            if (!addedGroupStrings.Contains(groupString))
+                            if (!addedGroupStrings.Contains(groupString.ToLower()))
                             {
-                                addedGroupStrings.Add(groupString);
+                                addedGroupStrings.Add(groupString.ToLower());
                                 ((WizardData.ModifyCompoundWizardData)Data).Groups.Add(groupRow);
                             }
                             exists = true;
@@ -1082,13 +1082,13 @@ namespace CMDB.ModifyCompound
 
                     // A name not found in the database becomes a new, unsaved group row whose
                     // GroupID is left at its default, to be created when the compound is saved.
-                    if (!exists)
+                    if (!exists && !addedGroupStrings.Contains(groupString.ToLower()))
                     {
                         // This is a new group - create a new group row for this one
                         CompoundDatabaseClassLibrary.GroupDataRow newGroup = new CompoundDatabaseClassLibrary.GroupDataRow();
                         newGroup.Name = groupString;
                         ((WizardData.ModifyCompoundWizardData)Data).Groups.Add(newGroup);
-                        addedGroupStrings.Add(groupString);
+                        addedGroupStrings.Add(groupString.ToLower());
                     }
 
                 }

@@ -657,13 +657,12 @@ namespace CMDB.ModifyCompound
                                         {
                                             // New acquisition rows get a quantitation-ion link
                                             // whose AcquisitionDetailsID is the acquisition insert
-                                            // action; if one was already created above with
-                                            // updateQuan, this replaces the slot with a second
-                                            // one.
+                                            // action; the one already created above with
+                                            // updateQuan is reused, so no second one is inserted.
                                             if (0 >= ionDetails.row[i].AcquisitionDetails_ID)
                                             {
                                                 updateQuanMethods = true;
-                                                quanDBAction = updater.ActionsFactory.CreateQuanIonDetailsInsertAction();
+                                                quanDBAction = quanIonDetailsRefs[i] as DBAction ?? updater.ActionsFactory.CreateQuanIonDetailsInsertAction();
                                                 quanIonDetailsRefs[i] = quanDBAction;
                                                 quanDBAction.Data["AcquisitionDetailsID"] = acquisitionDetailsRefs[i];
                                                 quanDBAction.Data["Main"] = false;

@@ -315,8 +315,9 @@ namespace CMDB.UsePredefinedCompounds
         private void CreateAnalysis(SelectCompoundsWizardData data)
         {
             // Progress goes 0, 10, 20, 30, 60, 80, 100; 20 is reported only when Transform
-            // succeeds.
+            // succeeds. An earlier attempt's success does not count for this one.
             BusyControl.UpdateStatus(0.0f);
+            data.CreateMethodMSSuccess = false;
 
             IonExportModeConfiguration exportModeConfiguration = new IonExportModeConfiguration(MassSpectrometerClassLibrary.MSDefinitions.IonExportMode.UseMRMTransitionFile);
             data.MSMethodGenerator = new MSMethodClassLibrary.MSMethodGenerator(GlobalDatabase.DB, GlobalDatabase.IonModes, GlobalObjects.OptionsMode,
@@ -346,6 +347,13 @@ namespace CMDB.UsePredefinedCompounds
             }
 
             BusyControl.UpdateStatus(30.0f);
+
+            // Without the MS method file there is nothing for a sample list or the project to
+            // refer to.
+            if (!data.CreateMethodMSSuccess)
+            {
+                return;
+            }
 
             // CreateSampleList is marshalled onto the UI thread with a synchronous Invoke, so the
             // worker waits for it before updating the project; the other ProjectAccess calls run

@@ -130,8 +130,8 @@ namespace CMDB.UsePredefinedCompounds
             // force column refresh
             GlobalDatabase.AggregateCompounds.CollectionChanged += new NotifyCollectionChangedEventHandler(AggregateCompounds_CollectionChanged);
 
-            // These subscriptions run on every Loaded event and are never removed, so returning to
-            // the page adds them again.
+            // These subscriptions run on every Loaded event; PreNavigate removes them when the
+            // page is left, so returning to the page adds them once again.
             selectedCompounds.CollectionChanged += new NotifyCollectionChangedEventHandler(selectedCompounds_CollectionChanged);
 
             // Event handlers for expander changed
@@ -504,6 +504,11 @@ namespace CMDB.UsePredefinedCompounds
 
             // remove the item from the exceptions filter
             GlobalDatabase.AggregateCompounds.SetExceptionsList<CompoundsAggregateDataRow>(null);
+
+            // remove the handlers OnLoaded adds
+            GlobalDatabase.AggregateCompounds.CollectionChanged -= AggregateCompounds_CollectionChanged;
+            selectedCompounds.CollectionChanged -= selectedCompounds_CollectionChanged;
+            compoundsChooser.availableListView.SelectionChanged -= availableListView_SelectionChanged;
 
             // Save the current page state
             availableListManager.SaveState();
