@@ -135,7 +135,8 @@ namespace CMDB.Controls
                 sourceList = listViewTarget.ItemsSource as IList;
             }
 
-            if (targetList != null)
+            // Data from elsewhere, such as a file, has no items of these lists and adds nothing.
+            if (targetList != null && source.GetDataPresent(typeof(ObservableCollection<object>)))
             {
                 ObservableCollection<object> items = (ObservableCollection<object>)source.GetData(typeof(ObservableCollection<object>));
                 // Copy the items before changing either list. The data holds the dragging list's
@@ -386,9 +387,11 @@ namespace CMDB.Controls
                                 {
                                     selectedLVIItem = listView.ItemContainerGenerator.ContainerFromItem(item) as ListViewItem;
                                     // The anchor stays selected and becomes one end of the range.
+                                    // A row scrolled out of view has no container, so the item
+                                    // itself leaves the selection.
                                     if (selectedLVIItem != anchorItem)
                                     {
-                                        selectedLVIItem.IsSelected = false;
+                                        listView.SelectedItems.Remove(item);
                                     }
                                 }
 
@@ -405,7 +408,14 @@ namespace CMDB.Controls
                                     {
                                         item = listView.ItemContainerGenerator.ContainerFromIndex(i1) as ListViewItem;
 
-                                        item.IsSelected = true;
+                                        if (item != null)
+                                        {
+                                            item.IsSelected = true;
+                                        }
+                                        else
+                                        {
+                                            listView.SelectedItems.Add(listView.Items[i1]);
+                                        }
                                     }
 
                                     // Handled, so the ListView does not replace the range with a

@@ -203,8 +203,8 @@ namespace CMDB.Controls
             String s = filter;
 
             int i;
-            // Stops at index 1, so a first character is left for the leading-separator pass.
-            for (i = s.Length - 1; i > 0; i--)
+            // A string of separators alone is left for the leading-separator pass.
+            for (i = s.Length - 1; i >= 0; i--)
             {
                 char c = s[i];
 
@@ -261,9 +261,9 @@ namespace CMDB.Controls
                                 }
                             }
 
-                            // The comma's index is still x even after a space before it was
-                            // removed, since that removal ends the pass first.
-                            if (x < s.Length - 2)
+                            // A space before the comma is removed first and ends the pass, as the
+                            // comma has moved; the space after it goes in a later pass.
+                            if (!match && x < s.Length - 2)
                             {
                                 if (s[x + 1] == ' ' && !StringUtils.IsInQuotePair(s, x))
                                 {

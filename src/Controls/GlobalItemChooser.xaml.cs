@@ -32,10 +32,10 @@ namespace CMDB.Controls
         public delegate bool CanAddDelegate(IList items, out string message);
         public delegate bool MaxSelectedItemsDelegate(IList items);
         /// <summary>
-        /// These two are registered with NumericField as owner type rather than this class.
+        /// Each view is pushed onto its list whenever the property changes, however it is set.
         /// </summary>
-        public static readonly DependencyProperty AvailableViewProperty = DependencyProperty.Register("AvailableView", typeof(GridView), typeof(NumericField), new PropertyMetadata(null));
-        public static readonly DependencyProperty SelectedViewProperty = DependencyProperty.Register("SelectedView", typeof(GridView), typeof(NumericField), new PropertyMetadata(null));
+        public static readonly DependencyProperty AvailableViewProperty = DependencyProperty.Register("AvailableView", typeof(GridView), typeof(GlobalItemChooser), new PropertyMetadata(null, (d, e) => (d as GlobalItemChooser).availableListView.View = e.NewValue as GridView));
+        public static readonly DependencyProperty SelectedViewProperty = DependencyProperty.Register("SelectedView", typeof(GridView), typeof(GlobalItemChooser), new PropertyMetadata(null, (d, e) => (d as GlobalItemChooser).selectedListView.View = e.NewValue as GridView));
         #endregion Delegates declaration
 
         private ItemChooserEventHandler itemChooserHandler;
@@ -51,8 +51,8 @@ namespace CMDB.Controls
             }
             set
             {
-                // Besides storing the value, the setter pushes the view straight onto the list, so
-                // changing the property through SetValue alone leaves the list view unchanged.
+                // Besides storing the value, the setter pushes the view straight onto the list, as
+                // the property's change callback also does when it is set through SetValue.
                 this.SetValue(AvailableViewProperty, value);
                 availableListView.View = value;
             }
@@ -193,10 +193,8 @@ namespace CMDB.Controls
 
             metadata.DefaultUpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
-            // This is registered under the name "MasterListCaption", which differs from the CLR
-            // wrapper name AvailableListCaption; XAML bindings must use the registered name.
             AvailableListCaptionProperty = DependencyProperty.Register(
-                "MasterListCaption",
+                "AvailableListCaption",
                 typeof(string),
                 typeof(GlobalItemChooser),
                 metadata);
@@ -451,10 +449,9 @@ namespace CMDB.Controls
         {
             SetButtonStates();
 
-            // Each list scrolls to the other list's selected item. This has a visible effect only
-            // when an item appears in both lists.
-            selectedListView.ScrollIntoView(availableListView.SelectedItem);
-            availableListView.ScrollIntoView(selectedListView.SelectedItem);
+            // Each list scrolls to its own selected item.
+            selectedListView.ScrollIntoView(selectedListView.SelectedItem);
+            availableListView.ScrollIntoView(availableListView.SelectedItem);
             removedSelection.Clear();
         }
 
@@ -665,25 +662,24 @@ namespace CMDB.Controls
             }
             else
             {
-                neighborLimit = selectedListView.Items.Count;
+                neighborLimit = selectedListView.Items.Count - 1;
                 neighborOffset = 1;
             }
-            // When moving down, the limit is Count, which the selected index can never equal, so
-            // the last item is not stopped here.
+            // The first item cannot move up, nor the last one down.
             if (currentIndex == neighborLimit || item == null)
             {
                 return;
             }
 
             //select the items that will move
-            ItemCollection selectedItems = selectedListView.Items;
+            IList selectedItems = SelectedItems;
 
             if (selectedItems != null)
             {
                 // Perform the move
                 selectedItems.Remove(item);
-                // Items is bound through ItemsSource, so inserting into the ItemCollection
-                // directly throws.
+                // Items is bound through ItemsSource, so the bound collection is changed, as the
+                // ItemCollection itself cannot be.
                 selectedItems.Insert(currentIndex + neighborOffset, item);
                 selectedListView.SelectedItem = item;
             }

@@ -47,7 +47,8 @@ namespace CMDB.Controls
             //listener only added once!
             listView.IsVisibleChanged += new DependencyPropertyChangedEventHandler(listView_IsVisibleChanged);
             gv.Columns.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
-            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey, true);
+            // Opened for reading only, which needs no administrative rights.
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey);
 
             //cache columns
             foreach (GridViewColumn col in gv.Columns)
@@ -118,6 +119,7 @@ namespace CMDB.Controls
                         this.SetColumnVisibility(h, vis);
                     }
                 }
+                key.Close();
             }
 
 
@@ -309,12 +311,16 @@ namespace CMDB.Controls
         /// </summary>
         public void SetDefaultColumnVisibility(String header, Boolean isVisible)
         {
-            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey, true);
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey);
             // Defaults apply only when the page has never saved state; once the key exists, the
             // saved visibility wins.
             if (key == null)
             {
                 this.SetColumnVisibility(header, isVisible);
+            }
+            else
+            {
+                key.Close();
             }
         }
 
@@ -324,12 +330,22 @@ namespace CMDB.Controls
         public void SaveState()
         {
             //save column widths
-            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey, true);
-            if (key == null)
+            Microsoft.Win32.RegistryKey key = null;
+            try
             {
-                // CreateSubKey under LocalMachine usually needs administrative rights; if the key
-                // still cannot be opened or created, nothing is saved.
-                key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(pageRegistryKey);
+                key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pageRegistryKey, true);
+                if (key == null)
+                {
+                    // CreateSubKey under LocalMachine usually needs administrative rights; if the
+                    // key still cannot be opened or created, nothing is saved.
+                    key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(pageRegistryKey);
+                }
+            }
+            catch (System.Security.SecurityException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
             if (key != null)
             {
@@ -349,6 +365,7 @@ namespace CMDB.Controls
                 // Flush writes the values to disk right away rather than waiting for the key to
                 // close.
                 key.Flush();
+                key.Close();
             }
         }
 

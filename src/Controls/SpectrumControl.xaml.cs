@@ -142,6 +142,8 @@ namespace CMDB.Controls
         private void annotation_Loaded(object sender, RoutedEventArgs e)
         {
             TextBlock annotation = sender as TextBlock;
+            // Placed once: a later Loaded, after the control is shown again, would shift it again.
+            annotation.Loaded -= annotation_Loaded;
             double left, top;
             Matrix myRenderRansformMatrix = annotation.RenderTransform.Value;
             // Centres the label over its peak with its bottom on the peak top.
@@ -151,12 +153,12 @@ namespace CMDB.Controls
 
             foreach (LineGeometry p in peaks)
             {
-                // The strict "<" means a label's own peak, whose top equals the label bottom,
-                // never hides it; any other peak in its horizontal span reaching up to or past
-                // that bottom removes it.
+                // The strict "<" against the label bottom as first placed, the peak top, means a
+                // label's own peak never hides it; any other peak in its horizontal span reaching
+                // up to or past that bottom removes it.
                 if (p.Bounds.Right >= left &&
                     p.Bounds.Left <= left + annotation.ActualWidth &&
-                    p.Bounds.Top < top + annotation.ActualHeight)
+                    p.Bounds.Top < myRenderRansformMatrix.OffsetY)
                 {
                     SpectrumCanvas.Children.Remove(annotation);
                     break;

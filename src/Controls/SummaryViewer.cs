@@ -342,14 +342,19 @@ namespace CMDB.Controls
             while (complete == false)
             {
                 // The break after editing the Inlines is required. Changing the collection during
-                // enumeration would invalidate the foreach. The outer loop sets complete after one
-                // pass, so at most one run is split per call.
-                foreach (Run run in p.Inlines)
+                // enumeration would invalidate the foreach. Each pass splits one run, and the
+                // passes go on until no run holds a line break.
+                complete = true;
+                foreach (Run run in p.Inlines.OfType<Run>())
                 {
                     //only one is allowed at a time
                     String newline = "";
-                    // "\r" is checked before "\n".
-                    if (run.Text.Contains("\r"))
+                    // "\r\n" is checked first, so it gives one line break, then "\r" before "\n".
+                    if (run.Text.Contains("\r\n"))
+                    {
+                        newline = "\r\n";
+                    }
+                    else if (run.Text.Contains("\r"))
                     {
                         newline = "\r";
                     }
@@ -369,15 +374,16 @@ namespace CMDB.Controls
                         {
                             needBefore = new Run("");
                         }
-                        Run needAfter = new Run(run.Text.Substring(newIdx + 1, run.Text.Length - 1 - newIdx));
+                        Run needAfter = new Run(run.Text.Substring(newIdx + newline.Length));
+                        // The pieces take the run's place, so the text keeps its order.
+                        p.Inlines.InsertBefore(run, needBefore);
+                        p.Inlines.InsertBefore(run, new LineBreak());
+                        p.Inlines.InsertBefore(run, needAfter);
                         p.Inlines.Remove(run);
-                        p.Inlines.Add(needBefore);
-                        p.Inlines.Add(new LineBreak());
-                        p.Inlines.Add(needAfter);
+                        complete = false;
                         break;
                     }
                 }
-                complete = true;
             }
         }
 

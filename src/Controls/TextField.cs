@@ -23,10 +23,11 @@ namespace CMDB.Controls
 
             int caretIdx = this.CaretIndex;
 
-            int valIdxOffset = RemoveSpaceRuns();
+            int valIdxOffset = RemoveSpaceRuns(caretIdx);
 
-            // Moves the caret back by the number of removed spaces. For example, typing a second
-            // space into "a " gives "a  " with the caret at 3, then "a " with the caret at 2.
+            // Moves the caret back by the number of spaces removed before it. For example, typing
+            // a second space into "a " gives "a  " with the caret at 3, then "a " with the caret
+            // at 2.
             this.CaretIndex = caretIdx - valIdxOffset;
         }
 
@@ -37,7 +38,7 @@ namespace CMDB.Controls
 
             // Collapses again on leaving, which covers changes that did not arrive through
             // OnTextInput.
-            RemoveSpaceRuns();
+            RemoveSpaceRuns(this.CaretIndex);
         }
         #endregion Overrides
 
@@ -46,8 +47,9 @@ namespace CMDB.Controls
         /// <summary>
         /// Remove runs of spaces whilst preserving quote blocks
         /// </summary>
-        /// <returns>Offset due to removal of spaces</returns>
-        private int RemoveSpaceRuns()
+        /// <param name="caretIdx">The caret index before the removal</param>
+        /// <returns>Offset of the caret due to removal of spaces before it</returns>
+        private int RemoveSpaceRuns(int caretIdx)
         {
             int valIdxOffset = 0;
             int curIdx = 0;
@@ -79,9 +81,13 @@ namespace CMDB.Controls
                         if (this.Text[curIdx].Equals(' '))
                         {
                             // curIdx stays the same because the next character shifts into this
-                            // position. For example, "a   b" becomes "a b" and 2 is returned.
+                            // position. For example, "a   b" becomes "a b", and 2 is returned when
+                            // the caret is after them: only a space before the caret moves it back.
                             this.Text = this.Text.Remove(curIdx, 1);
-                            valIdxOffset++;
+                            if (curIdx + valIdxOffset < caretIdx)
+                            {
+                                valIdxOffset++;
+                            }
                         }
                     }
                 }
